@@ -1,0 +1,9 @@
+using System;
+using UnityEngine;
+
+[Serializable]
+public class EnemyConfiguration
+{
+    public EnemyType EnemyType;
+	public Transform EnemyPrefab;
+}

@@ -1,0 +1,3 @@
+public class TwitchWatcherInfo {
+	public int Coins;
+}

@@ -1,0 +1,7 @@
+using System;
+using UnityEngine;
+
+public class Tags
+{
+    public const string Environment = "Environment";
+}

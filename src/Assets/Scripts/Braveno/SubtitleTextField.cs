@@ -1,0 +1,43 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class SubtitleTextField : MonoBehaviour
+{
+    public Text TextField;
+
+	// Use this for initialization
+	void Start ()
+	{
+	    Singleton<GlobalEventManager>.Instance.AddEventListener("SpeechSentenceStarted", onSpeechSentenceStarted);
+        Singleton<GlobalEventManager>.Instance.AddEventListener("SpeechSequenceFinished", onSpeechSequenceFinishedOrCancelled);
+        Singleton<GlobalEventManager>.Instance.AddEventListener("SpeechSentenceCancelled", onSpeechSequenceFinishedOrCancelled);
+        TextField.text = string.Empty;
+	}
+
+    void OnDestroy()
+    {
+        Singleton<GlobalEventManager>.Instance.RemoveEventListener("SpeechSentenceStarted", onSpeechSentenceStarted);
+        Singleton<GlobalEventManager>.Instance.RemoveEventListener("SpeechSequenceFinished", onSpeechSequenceFinishedOrCancelled);
+        Singleton<GlobalEventManager>.Instance.RemoveEventListener("SpeechSentenceCancelled", onSpeechSequenceFinishedOrCancelled);
+    }
+
+    void onSpeechSequenceFinishedOrCancelled()
+    {
+        TextField.text = string.Empty;
+    }
+
+    void onSpeechSentenceStarted()
+    {
+        if (Singleton<SettingsManager>.Instance.ShouldShowSubtitles() == false)
+            return;
+
+        SpeechSentence sentence = Singleton<SpeechAudioManager>.Instance.GetCurrentSentence();
+        if (sentence != null)
+        {
+            TextField.text = sentence.SpeechText;
+            TextField.color = Singleton<SpeechAudioManager>.Instance.GetSubtitleColorForSpeaker(sentence.SpeakerName);
+            transform.localScale = Vector3.one * 0.5f;
+            iTween.ScaleTo(gameObject, Vector3.one, 0.5f * Time.timeScale);
+        }
+    }
+}

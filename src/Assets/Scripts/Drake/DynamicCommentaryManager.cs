@@ -1,0 +1,33 @@
+using UnityEngine;
+
+public class DynamicCommentaryManager : Singleton<DynamicCommentaryManager>
+{
+    private bool _hasCommentedOnSpidertronBeingImmuneToSawBlades;
+
+    void Start()
+    {
+        Singleton<GlobalEventManager>.Instance.AddEventListener("EnvironmentBladeFailedToCut", onEnvironmentFailedToCut);
+        Singleton<GlobalEventManager>.Instance.AddEventListener("LevelSpawned", onLevelSpawned);
+    }
+
+    void OnDestroy()
+    {
+        Singleton<GlobalEventManager>.Instance.RemoveEventListener("EnvironmentBladeFailedToCut", onEnvironmentFailedToCut);
+        Singleton<GlobalEventManager>.Instance.RemoveEventListener("LevelSpawned", onLevelSpawned);
+    }
+
+    private void onLevelSpawned()
+    {
+        _hasCommentedOnSpidertronBeingImmuneToSawBlades = false;
+    }
+
+    private void onEnvironmentFailedToCut()
+    {
+        if (Singleton<SpeechAudioManager>.Instance.IsAnyoneSpeaking() == false &&
+            _hasCommentedOnSpidertronBeingImmuneToSawBlades == false)
+        {
+            _hasCommentedOnSpidertronBeingImmuneToSawBlades = true;
+            Singleton<SpeechAudioManager>.Instance.PlaySequence("SpidertronIsImmuneToSawblades");
+        }
+    }
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class SpawnPoint : MonoBehaviour
+{
+    public EnemyType EnemyType;
+    public EnableAITrigger ActivationTrigger;
+}

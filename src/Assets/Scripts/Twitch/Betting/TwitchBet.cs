@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class TwitchBet
+{
+    public string UserName;
+    public int BetAmount;
+}

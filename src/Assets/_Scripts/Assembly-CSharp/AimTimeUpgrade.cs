@@ -1,0 +1,4 @@
+public class AimTimeUpgrade : UpgradeDescription {
+	public float NewTimeScale;
+	public float EnergyDrainPerSecond;
+}

@@ -1,0 +1,4 @@
+public class BlockProjectilesUpgrade : UpgradeDescription {
+	public float CoveredAngleFromCenter;
+	public bool DeflectAtNearestTarget;
+}

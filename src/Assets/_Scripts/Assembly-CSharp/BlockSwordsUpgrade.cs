@@ -1,0 +1,3 @@
+public class BlockSwordsUpgrade : UpgradeDescription {
+	public float BlockAreaScale;
+}

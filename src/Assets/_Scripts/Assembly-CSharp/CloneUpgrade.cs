@@ -1,0 +1,5 @@
+public class CloneUpgrade : UpgradeDescription {
+	public override void OnUpgradeCredited() {
+		Singleton<CloneManager>.Instance.CreateClone( true );
+	}
+}

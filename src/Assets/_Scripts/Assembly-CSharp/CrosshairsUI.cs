@@ -1,0 +1,23 @@
+using UnityEngine;
+
+public class CrosshairsUI : MonoBehaviour {
+	void Start() {
+		Singleton<GlobalEventManager>.Instance.AddEventListener( "PlayerWeaponChanged", refreshVisibility );
+
+		refreshVisibility();
+	}
+
+	void OnDestroy() {
+		Singleton<GlobalEventManager>.Instance.RemoveEventListener( "PlayerWeaponChanged", refreshVisibility );
+	}
+
+	void refreshVisibility() {
+		var player = Singleton<CharacterTracker>.Instance.GetPlayer();
+		if ( player != null ) {
+			GetComponent<UnityEngine.UI.Image>().enabled = player.GetEquippedWeaponType() == WeaponType.Bow;
+		}
+		else {
+			GetComponent<UnityEngine.UI.Image>().enabled = false;
+		}
+	}
+}

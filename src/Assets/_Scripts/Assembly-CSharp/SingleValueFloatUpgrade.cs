@@ -1,0 +1,3 @@
+public class SingleValueFloatUpgrade : UpgradeDescription {
+	public float Value;
+}

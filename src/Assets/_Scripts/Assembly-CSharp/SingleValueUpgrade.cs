@@ -1,0 +1,3 @@
+public class SingleValueUpgrade : UpgradeDescription {
+	public int Value;
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class ArenaCameraTarget : MonoBehaviour 
+{
+    public float TargetFieldOfView;
+}
