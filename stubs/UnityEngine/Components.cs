@@ -76,6 +76,8 @@ namespace UnityEngine
     {
         private readonly Dictionary<string, float> _floats = new Dictionary<string, float>();
 
+        public Vector2 mainTextureOffset;
+
         public void SetFloat(string propertyName, float value)
         {
             _floats[propertyName] = value;
@@ -159,6 +161,22 @@ namespace UnityEngine
                 return null;
             }
         }
+
+        // Pixels from the bottom left of the screen, and z the distance in front of the camera.
+        public Vector3 WorldToScreenPoint(Vector3 position)
+        {
+            Vector3 local = Quaternion.Inverse(transform.rotation) * (position - transform.position);
+            float halfHeight = Mathf.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad) * local.z;
+            float halfWidth = halfHeight * Screen.width / Screen.height;
+            return new Vector3((local.x / halfWidth + 1f) * 0.5f * Screen.width, (local.y / halfHeight + 1f) * 0.5f * Screen.height, local.z);
+        }
+    }
+
+    // The size of the game's window in pixels.
+    public static class Screen
+    {
+        public static int width = 1920;
+        public static int height = 1080;
     }
 
     public class Light : Behaviour

@@ -29,18 +29,7 @@ namespace UnityEngine
         // Destroys every object, then builds the named scene; Awake and OnEnable run once it is built, as in Unity.
         public static void LoadScene(string sceneName)
         {
-            var everything = new List<Object>();
-            foreach (var go in _objects)
-            {
-                if (go._transform._parent == null)
-                {
-                    everything.Add(go);
-                }
-            }
-            destroyNow(everything);
-            _coroutines.Clear();
-            _invokes.Clear();
-            Resources.Clear();
+            destroyAll();
 
             _loading = true;
             try
@@ -361,6 +350,22 @@ namespace UnityEngine
             }
         }
 
+        private static void destroyAll()
+        {
+            var roots = new List<Object>();
+            foreach (var go in _objects)
+            {
+                if (go._transform._parent == null)
+                {
+                    roots.Add(go);
+                }
+            }
+            destroyNow(roots);
+            _coroutines.Clear();
+            _invokes.Clear();
+            Resources.Clear();
+        }
+
         private static void collectSubtree(GameObject go, List<GameObject> into)
         {
             if (go._destroyed || into.Contains(go))
@@ -550,16 +555,12 @@ namespace UnityEngine
             co._done = true;
         }
 
-        // Forgets every object, coroutine and registration, for a fresh start (tests).
+        // Destroys every object and forgets every registration, for a fresh start (tests).
         public static void Reset()
         {
-            _objects.Clear();
-            _behaviours.Clear();
+            destroyAll();
             _destroyQueue.Clear();
-            _coroutines.Clear();
-            _invokes.Clear();
             _scenes.Clear();
-            Resources.Clear();
             Time.Reset();
             Input.Reset();
             FrameCount = 0;

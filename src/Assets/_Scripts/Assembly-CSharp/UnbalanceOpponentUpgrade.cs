@@ -2,7 +2,7 @@ using UnityEngine;
 
 public class UnbalanceOpponentUpgrade : UpgradeDescription {
 	public BlockReaction BlockReaction;
-	public BlockReaction StrikeReaction;
+	public StrikeReaction StrikeReaction;
 	public bool ContinueStrike;
 	public float RecoveryMultiplier = 1f;
 }

@@ -1,0 +1,8 @@
+public enum EnemyType
+{
+    Swordsman,
+    Bowman,
+    MortarWalker,
+    SummonWalker,
+    HappyGarbageRobot
+}

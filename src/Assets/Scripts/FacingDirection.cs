@@ -1,0 +1,11 @@
+public enum FacingDirection
+{
+	Forward,
+	Back,
+	Left,
+	Right,
+	ForwardLeft,
+	ForwardRight,
+	BackLeft,
+	BackRight
+}

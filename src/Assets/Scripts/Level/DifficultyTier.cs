@@ -1,0 +1,9 @@
+// The names build speech sequence names: "Difficulty" + tier, "EndlessVictory" + tier, "EndlessDefeat" + tier.
+public enum DifficultyTier
+{
+    None,
+    Bronze,
+    Silver,
+    Gold,
+    Diamond
+}

@@ -1,0 +1,5 @@
+public enum LevelTags
+{
+    None,
+    FinalLevel
+}

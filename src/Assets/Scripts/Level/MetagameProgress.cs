@@ -1,0 +1,6 @@
+public enum MetagameProgress
+{
+    None,
+    FirstLevelBeaten,
+    EmperorArrived
+}

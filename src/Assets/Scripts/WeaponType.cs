@@ -1,0 +1,6 @@
+public enum WeaponType
+{
+	None,
+	Sword,
+	Bow
+}

@@ -1,0 +1,27 @@
+using UnityEngine;
+
+// Put on each instance by its PooledPrefab.
+public class PooledPrefabReference : MonoBehaviour
+{
+	public PooledPrefab OwnerPool;
+	
+	private bool _deactivateAtEndOfFrame;
+	
+	internal void DeactivateAtEndOfFrame()
+	{
+		_deactivateAtEndOfFrame = true;
+	}
+	
+	void LateUpdate()
+	{
+		if (_deactivateAtEndOfFrame)
+		{
+			gameObject.SetActive(false);
+		}
+	}
+	
+	void OnEnable()
+	{
+		_deactivateAtEndOfFrame = false;
+	}
+}

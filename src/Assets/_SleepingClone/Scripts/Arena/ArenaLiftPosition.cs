@@ -1,0 +1,6 @@
+public enum ArenaLiftPosition
+{
+    StartArea,
+    UpgradeRoom,
+    Arena
+}

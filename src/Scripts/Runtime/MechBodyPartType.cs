@@ -1,0 +1,12 @@
+public enum MechBodyPartType
+{
+    None,
+    Head,
+    Torso,
+    Spine,
+    LeftArm,
+    RightArm,
+    LeftLeg,
+    RightLeg,
+    PowerCrystal
+}
