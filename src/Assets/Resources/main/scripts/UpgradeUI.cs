@@ -57,7 +57,7 @@ public class UpgradeUI : MonoBehaviour
 
     public float GetScreenFractionVisible()
     {
-        return 300f / Singleton<UIManager>.Instance.UIRoot.rect.width;
+        return 300f / Singleton<GameUIRoot>.Instance.GetComponent<RectTransform>().rect.width;
     }
 
     public bool IsVisible()

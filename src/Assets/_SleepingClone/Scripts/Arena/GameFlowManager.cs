@@ -113,6 +113,8 @@ public class GameFlowManager : Singleton<GameFlowManager>
         Singleton<LevelManager>.Instance.SpawnCurrentLevel();
         createPlayerAndSetLift();
         Singleton<GlobalEventManager>.Instance.Dispatch(GlobalEvents.GameRestarted);
+        Singleton<GameUIRoot>.Instance.CloneUI.SendMessage("OnPostStart");
+        Singleton<ArenaCameraManager>.Instance.SendMessage("OnPostStart");
     }
 
     private void createPlayerAndSetLift()

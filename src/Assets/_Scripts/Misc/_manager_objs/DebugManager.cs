@@ -1,0 +1,5 @@
+public class DebugManager : Singleton<DebugManager>
+{
+	public bool HideUI;
+	public bool ShowBodyPartSeams;
+}
