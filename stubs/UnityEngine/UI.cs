@@ -24,6 +24,26 @@ namespace UnityEngine.Events
             }
         }
     }
+
+    public delegate void UnityAction<T0>(T0 arg0);
+
+    public class UnityEvent<T0>
+    {
+        internal List<UnityAction<T0>> _listeners = new List<UnityAction<T0>>();
+
+        public void AddListener(UnityAction<T0> call)
+        {
+            _listeners.Add(call);
+        }
+
+        public void Invoke(T0 arg0)
+        {
+            foreach (var listener in _listeners.ToArray())
+            {
+                listener(arg0);
+            }
+        }
+    }
 }
 
 namespace UnityEngine.UI
@@ -54,14 +74,43 @@ namespace UnityEngine.UI
         public UnityEvent onClick = new UnityEvent();
     }
 
+    // Setting the value calls onValueChanged when it changes, as in Unity.
     public class Slider : Selectable
     {
-        public float value;
+        private float _value;
+        public UnityEvent<float> onValueChanged = new UnityEvent<float>();
+
+        public float value
+        {
+            get { return _value; }
+            set
+            {
+                if (_value != value)
+                {
+                    _value = value;
+                    onValueChanged.Invoke(value);
+                }
+            }
+        }
     }
 
     public class Toggle : Selectable
     {
-        public bool isOn;
+        private bool _isOn;
+        public UnityEvent<bool> onValueChanged = new UnityEvent<bool>();
+
+        public bool isOn
+        {
+            get { return _isOn; }
+            set
+            {
+                if (_isOn != value)
+                {
+                    _isOn = value;
+                    onValueChanged.Invoke(value);
+                }
+            }
+        }
     }
 
     public class InputField : Selectable

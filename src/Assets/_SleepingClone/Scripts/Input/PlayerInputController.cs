@@ -11,6 +11,12 @@ public class PlayerInputController : MonoBehaviour
         _firstPersonMover = GetComponent<FirstPersonMover>();
     }
 
+    // The player takes up the sword when its controls start (a clone, whose controls are off, is handed one).
+    private void Start()
+    {
+        _firstPersonMover.SetEquippedWeaponType(WeaponType.Sword);
+    }
+
     private void Update()
     {
         if (Singleton<TimeManager>.Instance.IsGamePaused() || Singleton<InputManager>.Instance.IsCursorEnabled())

@@ -1,0 +1,161 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using UnityEngine;
+using UnityEngine.UI;
+
+// What the host does around the engine, for the player and for the outside world: it starts the scene and runs
+// frames, and passes input, contacts, animation events and chat lines to the game's objects by name.
+public static class Host
+{
+    // Every line that Debug.Log and its kin wrote, and what the chat client sent.
+    public static readonly List<string> Log = new List<string>();
+
+    public static event Action<string> Logged;
+
+    static Host()
+    {
+        Application.logMessageReceived += (condition, stackTrace, type) =>
+        {
+            string line = type == LogType.Log ? condition : type + ": " + condition;
+            Log.Add(line);
+            Logged?.Invoke(line);
+        };
+    }
+
+    public static void Start(string saveFolder)
+    {
+        Engine.Reset();
+        Log.Clear();
+        Directory.CreateDirectory(saveFolder);
+        Application.persistentDataPath = saveFolder;
+        GameplayScene.Load();
+        Engine.RunFrame();
+    }
+
+    public static void Frames(int count)
+    {
+        Engine.RunFrames(count);
+    }
+
+    public static void Seconds(float seconds)
+    {
+        Engine.RunFrames(Mathf.CeilToInt(seconds / Time.FrameStep));
+    }
+
+    // An object by name, an active one first.
+    public static GameObject Find(string name)
+    {
+        GameObject inactive = null;
+        foreach (var go in Engine.AllGameObjects())
+        {
+            if (go.name == name)
+            {
+                if (go.activeInHierarchy)
+                {
+                    return go;
+                }
+                inactive = inactive ?? go;
+            }
+        }
+        return inactive;
+    }
+
+    // A key or mouse button goes down for one frame, then up.
+    public static void Press(KeyCode key)
+    {
+        Input.SetKey(key, true);
+        Engine.RunFrame();
+        Input.SetKey(key, false);
+    }
+
+    public static void Hold(KeyCode key)
+    {
+        Input.SetKey(key, true);
+    }
+
+    public static void Release(KeyCode key)
+    {
+        Input.SetKey(key, false);
+    }
+
+    // Mouse movement for the next frame.
+    public static void Mouse(float x, float y, float scrollWheel = 0f)
+    {
+        Input.SetAxis("Mouse X", x);
+        Input.SetAxis("Mouse Y", y);
+        Input.SetAxis("Mouse ScrollWheel", scrollWheel);
+    }
+
+    public static void Click(string buttonName)
+    {
+        var button = Find(buttonName).GetComponent<Button>();
+        if (button.isActiveAndEnabled && button.interactable)
+        {
+            button.onClick.Invoke();
+        }
+    }
+
+    public static void Type(string inputFieldName, string text)
+    {
+        Find(inputFieldName).GetComponent<InputField>().text = text;
+    }
+
+    // A contact, as the physics engine reports it to both sides and to their rigidbodies: a trigger contact when
+    // either collider is a trigger, else a collision.
+    public static void Touch(GameObject a, GameObject b)
+    {
+        var colliderA = a.GetComponent<Collider>();
+        var colliderB = b.GetComponent<Collider>();
+        bool trigger = colliderA.isTrigger || colliderB.isTrigger;
+        foreach (var receiver in receivers(colliderA))
+        {
+            Engine.SendEvent(receiver, trigger ? "OnTriggerEnter" : "OnCollisionEnter", trigger ? (object)colliderB : new Collision(colliderB));
+        }
+        foreach (var receiver in receivers(colliderB))
+        {
+            Engine.SendEvent(receiver, trigger ? "OnTriggerEnter" : "OnCollisionEnter", trigger ? (object)colliderA : new Collision(colliderA));
+        }
+    }
+
+    public static void Touch(string a, string b)
+    {
+        Touch(Find(a), Find(b));
+    }
+
+    private static List<GameObject> receivers(Collider collider)
+    {
+        var list = new List<GameObject> { collider.gameObject };
+        var body = collider.attachedRigidbody;
+        if (body != null && body.gameObject != collider.gameObject)
+        {
+            list.Add(body.gameObject);
+        }
+        return list;
+    }
+
+    // A function that an animation clip calls by name on the object.
+    public static void Animation(string objectName, string function)
+    {
+        Engine.SendEvent(Find(objectName), function);
+    }
+
+    public static void Chat(string viewerName, string text)
+    {
+        TwitchChatClient.singleton.ReceiveChatLine(viewerName, text);
+    }
+
+    // The texts of the UI that is showing.
+    public static string Screen()
+    {
+        var lines = new List<string>();
+        foreach (var text in UnityEngine.Object.FindObjectsOfType<Text>())
+        {
+            if (!string.IsNullOrEmpty(text.text))
+            {
+                lines.Add(text.name + ": " + text.text);
+            }
+        }
+        return string.Join(Environment.NewLine, lines);
+    }
+}
