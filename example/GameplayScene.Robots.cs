@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using PicaVoxel;
 using UnityEngine;
 
@@ -141,6 +142,11 @@ public static partial class GameplayScene
         summonWalker.SpawnLight = add<Light>("SummonWalkerSpawnLight", summonWalker.transform, new Vector3(0f, 1f, 2f));
         summonWalker.gameObject.AddComponent<AISummonWalker>().SummonInterval = robotsRange(4f, 5f);
         enemies.Add(robotsEnemy(summonWalker, EnemyType.SummonWalker, "Summoner", "summoner", 125, "SummonWalkerTaunt"));
+        // The walkers are the Spidertrons, immune to saw blades and floor spikes.
+        foreach (var part in mortarWalker.GetComponentsInChildren<MechBodyPart>(true).Concat(summonWalker.GetComponentsInChildren<MechBodyPart>(true)))
+        {
+            part.CanBeDamagedByEnvironment = false;
+        }
 
         var garbageObject = robotsCharacterObject("GarbageRobot", new Vector3(0.6f, 0.4f, 0.6f), Vector3.zero);
         garbageObject.GetComponent<Rigidbody>().useGravity = false;

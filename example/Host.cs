@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -43,9 +44,14 @@ public static class Host
         Engine.RunFrames(Mathf.CeilToInt(seconds / Time.FrameStep));
     }
 
-    // An object by name, an active one first.
+    // An object by name, an active one first; "Name#N" is the Nth object of that name (from 1), e.g. an upgrade icon.
     public static GameObject Find(string name)
     {
+        int hash = name.LastIndexOf('#');
+        if (hash > 0)
+        {
+            return Engine.AllGameObjects().Where(go => go.name == name.Substring(0, hash)).ElementAt(int.Parse(name.Substring(hash + 1)) - 1);
+        }
         GameObject inactive = null;
         foreach (var go in Engine.AllGameObjects())
         {

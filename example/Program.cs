@@ -8,7 +8,7 @@ using UnityEngine;
 public static class Program
 {
     private const string Help =
-        "frames N | seconds S | press KEY | hold KEY | release KEY | mouse X Y [SCROLL] | click BUTTON | type FIELD TEXT |\n" +
+        "frames N | seconds S | press KEY | hold KEY | release KEY | mouse X Y [SCROLL] | click BUTTON[#N] | type FIELD TEXT |\n" +
         "touch OBJECT OTHER | anim OBJECT FUNCTION | chat VIEWER TEXT | screen | quit";
 
     public static void Main(string[] args)

@@ -99,8 +99,6 @@ public class AIBowmanController:AIController
 			return;
 		}
 
-		_lastPlayerPosition = _playerTransform.position;
-
 		if (_firstPersonMover.HasFallenDown())
 		{
 			int direction = Random.Range(0, 4);

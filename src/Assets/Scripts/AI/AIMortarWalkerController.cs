@@ -76,8 +76,6 @@ public class AIMortarWalkerController:AIController
 			return;
 		}
 
-		_lastPlayerPosition = _playerTransform.position;
-
 		Vector3 playerPositionDiff = _playerTransform.position + _aimOffset - transform.position;
 		float distance = playerPositionDiff.magnitude;
 		float yRotation = WorldQueries.GetRotationYFromDirection(playerPositionDiff);

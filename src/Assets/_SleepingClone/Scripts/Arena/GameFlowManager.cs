@@ -346,7 +346,7 @@ public class GameFlowManager : Singleton<GameFlowManager>
                     // If bet died and connected to human's death, wait until animation completes before swapping
                     float waitTime = Singleton<TwitchBettingManager>.Instance.SettleKillerBetAndGetUIWaitTime(character.GetKiller());
                     if(waitTime > 0f)
-                        timeWait = 1f + Singleton<TwitchBettingManager>.Instance.SettleKillerBetAndGetUIWaitTime(character.GetKiller());
+                        timeWait = 1f + waitTime;
                 }
 
                 Singleton<CloneManager>.Instance.ActivateNextCloneAfterWait(timeWait);

@@ -1,0 +1,285 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Newtonsoft.Json;
+using PicaVoxel;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+public class UpgradeAndSpeechTests : GameTest
+{
+    [Fact]
+    public void U1_UpgradeStationGrabsPlayerAndOpensUpgradeUI()
+    {
+        Host.Click("StoryButton");
+        winRound();
+        useUpgradeStation();
+        Animator robot = Host.Find("UpgradeRobot").GetComponent<Animator>();
+        Assert.True(robot.GetBool("GrabPlayer"));
+        Assert.Equal(Host.Find("UpgradeRobotHand").transform, player().transform.parent);
+        Assert.True(Host.Find("UpgradeUI").activeSelf);
+
+        clickUpgrade(UpgradeType.BowUnlock);
+        Host.Seconds(1.5f);
+        Assert.False(Host.Find("UpgradeUI").activeSelf);
+        Assert.Equal("PerformUpgrade", robot.CurrentState);
+        Host.Animation("UpgradeRobot", "ReleasePlayerAfterUpgrade");
+        Assert.Equal(Singleton<WorldRoot>.Instance.transform, player().transform.parent);
+        Host.Seconds(1.5f);
+        Assert.True(Host.Find("TutorialOverlayBow").activeSelf);
+
+        // Closed without an upgrade: released at once.
+        Host.Click("TutorialOverlayBowOKButton");
+        useUpgradeStation();
+        Host.Click("UpgradeCancelButton");
+        Assert.Equal(Singleton<WorldRoot>.Instance.transform, player().transform.parent);
+        Assert.False(robot.GetBool("GrabPlayer"));
+        AssertNoExceptions();
+    }
+
+    [Fact]
+    public void U2_BuyUpgrade()
+    {
+        Host.Click("StoryButton");
+        winRound();
+        useUpgradeStation();
+        UpgradeManager upgrades = Singleton<UpgradeManager>.Instance;
+
+        clickUpgrade(UpgradeType.ArrowWidth); // needs the bow
+        Assert.Equal(1, upgrades.GetAvailableSkillPoints());
+        clickUpgrade(UpgradeType.BowUnlock);
+        clickUpgrade(UpgradeType.ArrowWidth); // no point left
+        Assert.Equal(0, upgrades.GetAvailableSkillPoints());
+        Assert.Equal(1, upgrades.GetPlayerUpgradeLevel(UpgradeType.BowUnlock));
+        Assert.Equal(0, upgrades.GetPlayerUpgradeLevel(UpgradeType.ArrowWidth));
+        Host.Frames(1);
+        Assert.Contains("\"BowUnlock\": 1", File.ReadAllText(Path.Combine(SaveFolder, "StoryModeData.json")));
+
+        Host.Seconds(1.5f);
+        Host.Animation("UpgradeRobot", "ReleasePlayerAfterUpgrade");
+        Host.Seconds(1.5f);
+        Host.Click("TutorialOverlayBowOKButton");
+        Host.Press(KeyCode.Alpha2);
+        Assert.Equal(WeaponType.Bow, player().GetEquippedWeaponType());
+        AssertNoExceptions();
+    }
+
+    [Fact]
+    public void U2_RepeatableUpgradeUpToItsMaximum()
+    {
+        Host.Click("StoryButton");
+        winRound();
+        Singleton<UpgradeManager>.Instance.SetAvailableSkillPoints(4); // as after four won rounds
+        useUpgradeStation();
+
+        for (int i = 0; i < 4; i++)
+        {
+            clickUpgrade(UpgradeType.EnergyRecharge);
+        }
+        Assert.Equal(3, Singleton<UpgradeManager>.Instance.GetPlayerUpgradeLevel(UpgradeType.EnergyRecharge));
+        Assert.Equal(1, Singleton<UpgradeManager>.Instance.GetAvailableSkillPoints());
+        Assert.Contains("UpgradeIconLimitedAmount: 3/3", Host.Screen());
+        Assert.Equal(2.5f, player().GetUpgrade<SingleValueFloatUpgrade>(UpgradeType.EnergyRecharge).Value);
+        AssertNoExceptions();
+    }
+
+    [Fact]
+    public void U3_CloneUpgrade()
+    {
+        Host.Click("StoryButton");
+        winRound();
+        useUpgradeStation();
+        clickUpgrade(UpgradeType.Clone);
+        Host.Seconds(1.5f);
+        Assert.Equal("MakeClone", Host.Find("UpgradeRobot").GetComponent<Animator>().CurrentState);
+        Host.Seconds(3f);
+
+        FirstPersonMover clone = Object.FindObjectOfType<CloneUpgradeRoomController>().GetComponent<FirstPersonMover>();
+        Assert.True(clone.IsNeutral);
+        Assert.True((clone.transform.position - Host.Find("CloneEndPoint").transform.position).magnitude < 0.1f);
+        Assert.Equal(1, Singleton<CloneManager>.Instance.GetNumClones());
+        Assert.Single(Object.FindObjectsOfType<CloneUIIcon>());
+        Assert.Equal("AnnounceCloneCreated0", Host.Find("AnnouncerSpeaker").GetComponent<AudioSource>().clip.name);
+        Assert.Contains("Subtitles: A spare body. Smart.", Host.Screen());
+        Host.Animation("UpgradeRobot", "ReleasePlayerAfterClone");
+        Assert.Equal(Singleton<WorldRoot>.Instance.transform, player().transform.parent);
+        AssertNoExceptions();
+    }
+
+    [Fact]
+    public void U4_CloneTakesOverAndCloneKilled()
+    {
+        Host.Click("StoryButton");
+        for (int i = 0; i < 2; i++)
+        {
+            winRound();
+            useUpgradeStation();
+            clickUpgrade(UpgradeType.Clone);
+            Host.Seconds(4f);
+            Host.Animation("UpgradeRobot", "ReleasePlayerAfterClone");
+        }
+        var clones = Object.FindObjectsOfType<CloneUpgradeRoomController>().Select(c => c.GetComponent<FirstPersonMover>()).ToList();
+        Assert.Equal(2, clones.Count);
+        Assert.Equal(2, Object.FindObjectsOfType<CloneUIIcon>().Length);
+
+        Host.Seconds(2f); // the commentator has done talking about the new clone
+
+        clones[0].Kill(player());
+        Host.Seconds(1.5f);
+        Assert.Equal(1, Singleton<CloneManager>.Instance.GetNumClones());
+        Assert.Single(Object.FindObjectsOfType<CloneUIIcon>());
+        Assert.Contains("Subtitles: The human destroyed its own clone!", Host.Screen());
+
+        rideLift();
+        player().Kill(Singleton<CharacterTracker>.Instance.GetEnemyCharacters()[0]);
+        Host.Seconds(5f);
+        Assert.Equal(clones[1], player());
+        Assert.False(clones[1].IsNeutral);
+        Assert.Equal(0, Singleton<CloneManager>.Instance.GetNumClones());
+        Assert.Empty(Object.FindObjectsOfType<CloneUIIcon>());
+        AssertNoExceptions();
+    }
+
+    [Fact]
+    public void S1_CommentatorSpeechWithSubtitles()
+    {
+        var said = new List<string>();
+        Text subtitles = Host.Find("Subtitles").GetComponent<Text>();
+        Singleton<GlobalEventManager>.Instance.AddEventListener("SpeechSentenceStarted", () => said.Add(subtitles.text));
+        Host.Click("StoryButton");
+        winRound();
+        Host.Seconds(3f);
+        string victory = playCounts().Keys.Single(name => name.StartsWith("GenericVictory"));
+        string intro = playCounts().Keys.Single(name => name.StartsWith("LevelIntro-Story2"));
+        Assert.Equal(Sentences[victory].Concat(Sentences[intro]), said);
+        Assert.Equal("", subtitles.text);
+
+        // The next victory rotates to a variant not heard yet.
+        said.Clear();
+        winRound();
+        Host.Seconds(3f);
+        string nextVictory = playCounts().Keys.Single(name => name.StartsWith("GenericVictory") && name != victory);
+        Assert.Equal(Sentences[nextVictory].Append("Floor spikes! Watch your step."), said);
+        AssertNoExceptions();
+    }
+
+    [Fact]
+    public void S2_AnnouncerAndSoundEffects()
+    {
+        Host.Click("StoryButton");
+        rideLift();
+        Host.Click("TutorialOverlayOKButton");
+        AudioSource music = Singleton<AudioManager>.Instance.GetComponents<AudioSource>().Single(source => source.loop);
+        Assert.True(music.isPlaying);
+        Assert.StartsWith("CombatMusic", music.clip.name);
+
+        killEnemies();
+        Host.Frames(1);
+        Assert.False(music.isPlaying);
+        Assert.Contains(Singleton<AudioManager>.Instance.GetComponents<AudioSource>(), source => source.isPlaying && source.clip.name == "RoundVictory");
+        Host.Seconds(3f);
+        Assert.Equal("AnnounceVictory0", Host.Find("AnnouncerSpeaker").GetComponent<AudioSource>().clip.name);
+        Assert.True(music.isPlaying);
+        Assert.StartsWith("VictoryMusic", music.clip.name);
+
+        Host.Animation("UpgradeRobot", "StartWelding");
+        AudioSource welding = Object.FindObjectOfType<WorldAudioSource>().GetComponent<AudioSource>();
+        Assert.StartsWith("Welding", welding.clip.name);
+        Assert.Equal(Host.Find("UpgradeRobot").transform.position, welding.transform.position);
+        Host.Seconds(1.5f);
+        Assert.Null(Object.FindObjectOfType<WorldAudioSource>());
+        AssertNoExceptions();
+    }
+
+    [Fact]
+    public void S3_SawBladeFailsToCutSpidertron()
+    {
+        // A saved story game at its last level: a saw blade and two Spidertrons (walkers).
+        Host.Click("StoryButton");
+        Singleton<GameDataManager>.Instance.SetCurrentLevelID("Story5");
+        Host.Frames(1);
+        Host.Start(SaveFolder);
+        Host.Click("StoryButton");
+        Host.Frames(1);
+        MortarWalker walker = Object.FindObjectOfType<MortarWalker>();
+        GameObject saw = Host.Find("SawBladeCutArea");
+        GameObject chunk = walker.GetComponentInChildren<Chunk>().gameObject;
+
+        Host.Touch(saw, chunk);
+        Host.Frames(2);
+        Assert.Contains("Subtitles: Spidertrons are immune to saw blades.", Host.Screen());
+        Assert.True(walker.IsAlive());
+        Host.Seconds(2f);
+        Host.Touch(saw, chunk);
+        Host.Frames(2);
+        Assert.DoesNotContain("Subtitles", Host.Screen());
+        Assert.Equal(1, playCounts()["SpidertronIsImmuneToSawblades"]);
+        AssertNoExceptions();
+    }
+
+    // The sentences of the speech variants these tests hear, as in Resources/Speech/Speech.tsv.
+    private static readonly Dictionary<string, string[]> Sentences = new Dictionary<string, string[]>
+    {
+        ["GenericVictory1"] = new[] { "What a fight!" },
+        ["GenericVictory2"] = new[] { "The human wins again!", "Impressive." },
+        ["GenericVictory3"] = new[] { "Victory for the human." },
+        ["LevelIntro-Story2-1"] = new[] { "Next up: the saw blade!", "Mind the blade, human." },
+        ["LevelIntro-Story2-2"] = new[] { "The saw blade is spinning today." },
+    };
+
+    private static FirstPersonMover player()
+    {
+        return Singleton<CharacterTracker>.Instance.GetPlayer();
+    }
+
+    // The player steps into the lift, and the lift travels.
+    private static void rideLift()
+    {
+        Host.Touch(Host.Find("Lift"), player().GetComponentInChildren<Collider>().gameObject);
+        Host.Seconds(6f);
+    }
+
+    private static void killEnemies()
+    {
+        foreach (Character enemy in Singleton<CharacterTracker>.Instance.GetEnemyCharacters())
+        {
+            enemy.Kill(player());
+        }
+    }
+
+    // Up to the arena, the round won (its enemies killed, as F5 has it) and down to the upgrade room.
+    private static void winRound()
+    {
+        rideLift();
+        Host.Click("TutorialOverlayOKButton");
+        killEnemies();
+        Host.Seconds(3f);
+        rideLift();
+    }
+
+    // A walk from the lift to the station and E; the robot takes the player, and its animation moves the camera.
+    private static void useUpgradeStation()
+    {
+        Host.Hold(KeyCode.W);
+        Host.Seconds(1f);
+        Host.Release(KeyCode.W);
+        Host.Press(KeyCode.E);
+        Host.Seconds(1.5f);
+        Host.Animation("UpgradeRobot", "ReparentPlayerCamera");
+        Host.Seconds(1.5f);
+    }
+
+    // The icons all have one name: the Nth of them, as a person at the program clicks it.
+    private static void clickUpgrade(UpgradeType type)
+    {
+        List<UpgradeUIIcon> icons = Object.FindObjectsOfType<UpgradeUIIcon>().ToList();
+        Host.Click("UpgradeIcon(Clone)#" + (icons.FindIndex(icon => icon.GetDescription().UpgradeType == type) + 1));
+    }
+
+    // The saved play counts of the speech sequences.
+    private Dictionary<string, int> playCounts()
+    {
+        return JsonConvert.DeserializeObject<Dictionary<string, int>>(File.ReadAllText(Path.Combine(SaveFolder, "SequencePlayCounts.json")));
+    }
+}
