@@ -247,6 +247,8 @@ public static partial class GameplayScene
         var upperBody = node(name + "UpperBody", model.transform);
         model.SpineTransform = upperBody.transform;
         model.UpperAnimator = upperBody.AddComponent<Animator>();
+        model.UpperAnimator.DefaultState = "Idle.Idle_Sword";
+        model.UpperAnimator.StateLength = 0.8f;
         upperBody.AddComponent<UpperBodyAnimator>().OwnerModel = model;
         var legs = node(name + "Legs", model.transform);
         model.LegsTransform = legs.transform;

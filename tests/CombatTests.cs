@@ -271,6 +271,10 @@ public class CombatTests : GameTest
         Host.Touch(enemy.GetComponentInChildren<FloorTriggerProbe>().gameObject, Host.Find("StartAreaFloor"));
         Host.Seconds(2f);
         Assert.False(enemy.HasFallenDown());
+        // Once the kick's animation is over, the player swings again.
+        Host.Press(KeyCode.Mouse0);
+        Host.Frames(1);
+        Assert.Equal("ReadyStrike", model.UpperAnimator.CurrentState);
         AssertNoExceptions();
     }
 

@@ -114,6 +114,7 @@ public class EnemyTests : GameTest
         walker.transform.position += sword.GetEdgePointCenter() - crystal.position;
         int bodyVoxels = activeVoxels(walker.transform.Find("MortarWalkerBody"));
         Host.Press(KeyCode.Mouse0);
+        Host.Frames(1);
         Host.Animation("PlayerUpperBody", "OnSwordSwingStarted");
         for (int i = 0; i < 4 && walker.IsAlive(); i++)
         {

@@ -382,6 +382,7 @@ public class FlowJobTests : GameTest
         Host.Mouse(5f, 0f);
         Host.Frames(2);
         Host.Press(KeyCode.Mouse0);
+        Host.Frames(1);
         Host.Animation("PlayerUpperBody", "OnSwordSwingStarted");
         for (int i = 0; i < 3 && Time.timeScale == 1f; i++)
         {

@@ -196,11 +196,17 @@ namespace UnityEngine
 
     public class Animator : Behaviour
     {
+        // The controller's default state, and how long a played state lasts before the controller goes back to it,
+        // as a clip of that length with an exit transition would (0: a state lasts until the next Play).
+        public string DefaultState = "";
+        public float StateLength;
+
         private string _state = "";
+        private float _playTime;
         private readonly Dictionary<string, object> _parameters = new Dictionary<string, object>();
 
-        // The state last played, as the host sees it.
-        public string CurrentState => _state;
+        // The state the controller is in, as the host sees it.
+        public string CurrentState => StateLength > 0f && Time.time >= _playTime + StateLength ? DefaultState : _state;
 
         public static int StringToHash(string name)
         {
@@ -223,6 +229,7 @@ namespace UnityEngine
         public void Play(string stateName, int layer, float normalizedTime)
         {
             _state = stateName;
+            _playTime = Time.time;
         }
 
         public void SetBool(string name, bool value) => _parameters[name] = value;
@@ -232,7 +239,7 @@ namespace UnityEngine
         // States are reported under the base layer, "Base Layer.<state>".
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
         {
-            return new AnimatorStateInfo { fullPathHash = StringToHash("Base Layer." + _state) };
+            return new AnimatorStateInfo { fullPathHash = StringToHash("Base Layer." + CurrentState) };
         }
     }
 
