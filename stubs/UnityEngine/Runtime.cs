@@ -17,7 +17,6 @@ namespace UnityEngine
 
         public static float time { get; private set; }
         public static float deltaTime { get; private set; }
-        public static float unscaledDeltaTime { get; private set; }
         public static float realtimeSinceStartup { get; private set; }
         public static float fixedDeltaTime { get; set; } = 0.02f;
 
@@ -29,7 +28,6 @@ namespace UnityEngine
 
         internal static void Advance()
         {
-            unscaledDeltaTime = FrameStep;
             realtimeSinceStartup += FrameStep;
             deltaTime = FrameStep * _timeScale;
             time += deltaTime;
@@ -37,7 +35,7 @@ namespace UnityEngine
 
         internal static void Reset()
         {
-            time = deltaTime = unscaledDeltaTime = realtimeSinceStartup = 0f;
+            time = deltaTime = realtimeSinceStartup = 0f;
             _timeScale = 1f;
         }
     }

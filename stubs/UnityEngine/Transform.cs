@@ -86,16 +86,6 @@ namespace UnityEngine
             return new Vector3(unrotated.x / _localScale.x, unrotated.y / _localScale.y, unrotated.z / _localScale.z);
         }
 
-        public Vector3 TransformDirection(Vector3 direction)
-        {
-            return rotation * direction;
-        }
-
-        public Vector3 InverseTransformDirection(Vector3 direction)
-        {
-            return Quaternion.Inverse(rotation) * direction;
-        }
-
         public void SetParent(Transform newParent)
         {
             SetParent(newParent, true);
@@ -138,15 +128,6 @@ namespace UnityEngine
             {
                 _parent._children.Remove(this);
                 _parent._children.Insert(0, this);
-            }
-        }
-
-        public void SetAsLastSibling()
-        {
-            if (_parent != null)
-            {
-                _parent._children.Remove(this);
-                _parent._children.Add(this);
             }
         }
 
@@ -225,8 +206,6 @@ namespace UnityEngine
     public class RectTransform : Transform
     {
         public Vector2 sizeDelta;
-        public Vector2 anchorMin;
-        public Vector2 anchorMax;
         public Vector2 pivot = new Vector2(0.5f, 0.5f);
 
         public Vector2 anchoredPosition
