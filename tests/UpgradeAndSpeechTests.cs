@@ -183,12 +183,14 @@ public class UpgradeAndSpeechTests : GameTest
         Assert.True(music.isPlaying);
         Assert.StartsWith("VictoryMusic", music.clip.name);
 
+        // Other positional sounds may be playing (garbage robots): the welding one is found by its clip.
         Host.Animation("UpgradeRobot", "StartWelding");
-        AudioSource welding = Object.FindObjectOfType<WorldAudioSource>().GetComponent<AudioSource>();
-        Assert.StartsWith("Welding", welding.clip.name);
+        AudioSource welding = Object.FindObjectsOfType<AudioSource>().Single(source => source.clip != null && source.clip.name.StartsWith("Welding"));
+        Assert.NotNull(welding.GetComponent<WorldAudioSource>());
         Assert.Equal(Host.Find("UpgradeRobot").transform.position, welding.transform.position);
         Host.Seconds(1.5f);
-        Assert.Null(Object.FindObjectOfType<WorldAudioSource>());
+        // Back in the pool when the clip is over (the pool may already have handed it to another sound).
+        Assert.False(welding.gameObject.activeSelf && welding.clip.name.StartsWith("Welding"));
         AssertNoExceptions();
     }
 
