@@ -57,7 +57,7 @@ public static partial class GameplayScene
         twitchSpawn.CloneCost = 50;
         twitchSpawn.MaxClones = 3;
         twitchSpawn.MaxEnemiesPerRound = 3;
-        Singleton<TwitchBettingManager>.Instance.EnvironmentKillerID = "environment";
+        Singleton<TwitchBettingManager>.Instance.EnvironmentKillerID = "other";
         Singleton<TwitchBettingManager>.Instance.MinBet = 5;
         var emotes = Singleton<TwitchAudienceEmoteManager>.Instance;
         emotes.EmoteSpawnOffset = new Vector3(0f, 2f, 0f);

@@ -21,7 +21,7 @@ public static partial class GameplayScene
         severed.AddComponent<Rigidbody>();
         severed.AddComponent<GarbageTarget>();
         severed.AddComponent<PlaySoundOnHitGround>();
-        robotsPart("SeveredVolume", severed.transform, Vector3.zero, MechBodyPartType.None, 1, 1, 1, Color.white, null)
+        robotsPart("SeveredVolume", severed.transform, Vector3.zero, MechBodyPartType.None, 1, 1, 1, Color.white)
             .GetComponent<Volume>().CollisionTrigger = false;
         var generator = Singleton<SeveredVolumeGenerator>.Instance;
         generator.SeveredPartVelocity = 3f;
@@ -110,7 +110,7 @@ public static partial class GameplayScene
         var mortarWalker = robotsWalker<MortarWalker>("MortarWalker", new Color(0.9f, 0.55f, 0.1f), explosion);
         Transform mortarHead = node("MortarWalkerHeadJoint", mortarWalker.transform, new Vector3(0f, 1.4f, 0.1f)).transform;
         robotsPart("MortarWalkerHead", mortarHead, new Vector3(0f, 0.1f, 0.1f), MechBodyPartType.Head, 2, 2, 2,
-            new Color(0.4f, 0.4f, 0.4f), mortarWalker.transform.Find("MortarWalkerBody").GetComponent<MechBodyPart>());
+            new Color(0.4f, 0.4f, 0.4f));
         mortarWalker.Head = mortarHead;
         mortarWalker.ProjectileSpawnPoint = node("MortarWalkerMuzzle", mortarHead, new Vector3(0f, 0.3f, 0.2f)).transform;
         mortarWalker.FireVFX = add<ParticleSystem>("MortarWalkerFireVFX", mortarWalker.ProjectileSpawnPoint);
@@ -153,9 +153,9 @@ public static partial class GameplayScene
         var garbageRobot = garbageObject.AddComponent<GarbageRobot>();
         garbageRobot.IsNeutral = true;
         garbageRobot.MaxSpeed = 10f;
-        var garbageBody = robotsPart("GarbageRobotBody", garbageObject.transform, Vector3.zero, MechBodyPartType.Torso, 6, 3, 6, new Color(1f, 0.85f, 0.2f), null);
+        robotsPart("GarbageRobotBody", garbageObject.transform, Vector3.zero, MechBodyPartType.Torso, 6, 3, 6, new Color(1f, 0.85f, 0.2f));
         var propeller = node("GarbageRobotPropeller", garbageObject.transform, new Vector3(0f, 0.15f, 0f));
-        robotsPart("GarbageRobotHead", propeller.transform, new Vector3(0f, 0.05f, 0f), MechBodyPartType.Head, 2, 1, 2, new Color(0.3f, 0.3f, 0.3f), garbageBody);
+        robotsPart("GarbageRobotHead", propeller.transform, new Vector3(0f, 0.05f, 0f), MechBodyPartType.Head, 2, 1, 2, new Color(0.3f, 0.3f, 0.3f));
         garbageRobot.PropellerRotator = propeller.AddComponent<Rotator>();
         garbageRobot.PropellerRotator.RotationSpeed = new Vector3(0f, 720f, 0f);
         garbageRobot.GarbageAttachPoint = node("GarbageRobotAttachPoint", garbageObject.transform, new Vector3(0f, -0.6f, 0f)).transform;
@@ -177,9 +177,9 @@ public static partial class GameplayScene
     }
 
     // A box of active voxels of one colour (0.1 m each, centred on its object) as a body part, joined to its parent
-    // part where their voxels touch, as the editor's connection pass joins them.
+    // part where their voxels touch by the game's own connection pass, which the editor ran on each part.
     private static MechBodyPart robotsPart(string name, Transform parent, Vector3 localPosition, MechBodyPartType type,
-        int xSize, int ySize, int zSize, Color color, MechBodyPart parentPart)
+        int xSize, int ySize, int zSize, Color color)
     {
         var go = node(name, parent, localPosition);
         var volume = go.AddComponent<Volume>();
@@ -203,37 +203,7 @@ public static partial class GameplayScene
         var part = go.AddComponent<MechBodyPart>();
         part.PartType = type;
         part._childConnections = new List<BodyPartConnection>();
-        part._parentConnectionArrayPositions = new List<int>();
-        if (parentPart == null)
-        {
-            return part;
-        }
-
-        part.ParentBodyPart = parentPart;
-        Frame parentFrame = parentPart.GetComponent<Volume>().GetCurrentFrame();
-        int[] sides = { 1, 0, 0, -1, 0, 0, 0, 1, 0, 0, -1, 0, 0, 0, 1, 0, 0, -1 };
-        for (int x = 0; x < xSize; x++)
-        {
-            for (int y = 0; y < ySize; y++)
-            {
-                for (int z = 0; z < zSize; z++)
-                {
-                    for (int s = 0; s < sides.Length; s += 3)
-                    {
-                        Vector3 neighbour = frame.GetVoxelWorldPosition(x + sides[s], y + sides[s + 1], z + sides[s + 2]);
-                        Voxel? parentVoxel = parentFrame.GetVoxelAtWorldPosition(neighbour);
-                        if (parentVoxel.HasValue && parentVoxel.Value.Active)
-                        {
-                            if (!part._parentConnectionArrayPositions.Contains(frame.GetArrayIndex(x, y, z)))
-                            {
-                                part._parentConnectionArrayPositions.Add(frame.GetArrayIndex(x, y, z));
-                            }
-                            parentPart.AddChildConnection(parentFrame.GetArrayIndex(parentFrame.GetVoxelArrayPosition(neighbour)), part);
-                        }
-                    }
-                }
-            }
-        }
+        go.SendMessage("populateBodyPartConnectionLists");
         return part;
     }
 
@@ -256,21 +226,21 @@ public static partial class GameplayScene
         legs.AddComponent<MechLegsAnimator>().OwnerModel = model;
         model.FloorCollider = box(node(name + "FloorCollider", legs.transform, new Vector3(0f, 0.05f, 0f)), new Vector3(0.4f, 0.1f, 0.4f), true).transform;
 
-        var torso = robotsPart(name + "Torso", upperBody.transform, new Vector3(0f, 1f, 0f), MechBodyPartType.Torso, 6, 4, 2, patternColor, null);
+        robotsPart(name + "Torso", upperBody.transform, new Vector3(0f, 1f, 0f), MechBodyPartType.Torso, 6, 4, 2, patternColor);
         model.TorsoTransform = node(name + "Shoulders", upperBody.transform, new Vector3(0f, 1.1f, 0f)).transform;
         robotsPart(name + "Head", node(name + "Neck", model.TorsoTransform, new Vector3(0f, 0.1f, 0f)).transform, new Vector3(0f, 0.15f, 0f),
-            MechBodyPartType.Head, 4, 3, 2, color, torso);
+            MechBodyPartType.Head, 4, 3, 2, color);
         Transform waist = node(name + "Waist", upperBody.transform, new Vector3(0f, 0.7f, 0f)).transform;
-        var spine = robotsPart(name + "Spine", waist, Vector3.zero, MechBodyPartType.Spine, 6, 2, 2, color, torso);
+        robotsPart(name + "Spine", waist, Vector3.zero, MechBodyPartType.Spine, 6, 2, 2, color);
 
         foreach (bool left in new[] { true, false })
         {
             string side = left ? "Left" : "Right";
             float x = left ? -1f : 1f;
             Transform shoulder = node(name + side + "Shoulder", model.TorsoTransform, new Vector3(0.4f * x, 0f, 0f)).transform;
-            robotsPart(name + side + "Arm", shoulder, new Vector3(0f, -0.2f, 0f), left ? MechBodyPartType.LeftArm : MechBodyPartType.RightArm, 2, 6, 2, color, torso);
+            robotsPart(name + side + "Arm", shoulder, new Vector3(0f, -0.2f, 0f), left ? MechBodyPartType.LeftArm : MechBodyPartType.RightArm, 2, 6, 2, color);
             Transform hip = node(name + side + "Hip", waist, new Vector3(0.2f * x, -0.1f, 0f)).transform;
-            robotsPart(name + side + "Leg", hip, new Vector3(0f, -0.3f, 0f), left ? MechBodyPartType.LeftLeg : MechBodyPartType.RightLeg, 2, 6, 2, color, spine);
+            robotsPart(name + side + "Leg", hip, new Vector3(0f, -0.3f, 0f), left ? MechBodyPartType.LeftLeg : MechBodyPartType.RightLeg, 2, 6, 2, color);
             Transform foot = node(name + side + "Foot", hip, new Vector3(0f, -0.5f, 0.1f)).transform;
             if (left)
             {
@@ -339,15 +309,15 @@ public static partial class GameplayScene
         var walker = go.AddComponent<T>();
         walker.MaxSpeed = 2f;
 
-        var body = robotsPart(name + "Body", go.transform, new Vector3(0f, 1.2f, 0f), MechBodyPartType.Torso, 8, 4, 6, color, null);
+        var body = robotsPart(name + "Body", go.transform, new Vector3(0f, 1.2f, 0f), MechBodyPartType.Torso, 8, 4, 6, color);
         foreach (bool left in new[] { true, false })
         {
             string side = left ? "Left" : "Right";
             Transform hip = node(name + side + "Hip", go.transform, new Vector3(left ? -0.3f : 0.3f, 1f, 0f)).transform;
-            robotsPart(name + side + "Leg", hip, new Vector3(0f, -0.5f, 0f), left ? MechBodyPartType.LeftLeg : MechBodyPartType.RightLeg, 2, 10, 2, color, body);
+            robotsPart(name + side + "Leg", hip, new Vector3(0f, -0.5f, 0f), left ? MechBodyPartType.LeftLeg : MechBodyPartType.RightLeg, 2, 10, 2, color);
         }
         Transform crystalJoint = node(name + "CrystalJoint", go.transform, new Vector3(0f, 1.4f, -0.2f)).transform;
-        var crystal = robotsPart(name + "PowerCrystal", crystalJoint, new Vector3(0f, 0.1f, 0f), MechBodyPartType.PowerCrystal, 2, 2, 2, new Color(0.3f, 1f, 1f), body);
+        var crystal = robotsPart(name + "PowerCrystal", crystalJoint, new Vector3(0f, 0.1f, 0f), MechBodyPartType.PowerCrystal, 2, 2, 2, new Color(0.3f, 1f, 1f));
         var explode = crystal.gameObject.AddComponent<ExplodeWhenCut>();
         explode.ExplosionVFXPrefab = explosionVFX;
         explode.ExplosionSpawnPoint = crystal.transform;

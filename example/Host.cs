@@ -24,10 +24,17 @@ public static class Host
         };
     }
 
+    // Web hosts served on this machine, from the setting WWW_LOCAL_HOSTS (e.g. itch.io=8080,tmi.twitch.tv=8081).
     public static void Start(string saveFolder)
     {
         Engine.Reset();
         Log.Clear();
+        WWW.LocalHosts.Clear();
+        foreach (string host in (Environment.GetEnvironmentVariable("WWW_LOCAL_HOSTS") ?? "").Split(',', StringSplitOptions.RemoveEmptyEntries))
+        {
+            WWW.LocalHosts[host.Split('=')[0]] = int.Parse(host.Split('=')[1]);
+        }
+        TwitchChatClient.KnownEmotes.Clear();
         Directory.CreateDirectory(saveFolder);
         Application.persistentDataPath = saveFolder;
         GameplayScene.Load();
@@ -93,12 +100,45 @@ public static class Host
         Input.SetAxis("Mouse ScrollWheel", scrollWheel);
     }
 
-    public static void Click(string buttonName)
+    // A Button is clicked; a Toggle is flipped.
+    public static void Click(string name)
     {
-        var button = Find(buttonName).GetComponent<Button>();
-        if (button.isActiveAndEnabled && button.interactable)
+        var selectable = Find(name).GetComponent<Selectable>();
+        if (selectable.isActiveAndEnabled && selectable.interactable)
         {
-            button.onClick.Invoke();
+            uiCallback(() =>
+            {
+                if (selectable is Toggle toggle)
+                {
+                    toggle.isOn = !toggle.isOn;
+                }
+                else
+                {
+                    ((Button)selectable).onClick.Invoke();
+                }
+            });
+        }
+    }
+
+    public static void Slide(string sliderName, float value)
+    {
+        var slider = Find(sliderName).GetComponent<Slider>();
+        if (slider.isActiveAndEnabled && slider.interactable)
+        {
+            uiCallback(() => slider.value = value);
+        }
+    }
+
+    // As the engine's event system does, an exception thrown by a UI callback is logged, and the frame goes on.
+    private static void uiCallback(Action callback)
+    {
+        try
+        {
+            callback();
+        }
+        catch (Exception e)
+        {
+            Debug.LogException(e);
         }
     }
 
@@ -149,6 +189,17 @@ public static class Host
     public static void Chat(string viewerName, string text)
     {
         TwitchChatClient.singleton.ReceiveChatLine(viewerName, text);
+    }
+
+    public static void Join(string viewerName)
+    {
+        TwitchChatClient.singleton.ReceiveUserJoined(viewerName);
+    }
+
+    // An emote that the chat knows: the word in a chat line becomes the emote with that id.
+    public static void Emote(string word, int id)
+    {
+        TwitchChatClient.KnownEmotes[word] = id;
     }
 
     // The texts of the UI that is showing.

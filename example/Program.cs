@@ -9,7 +9,8 @@ public static class Program
 {
     private const string Help =
         "frames N | seconds S | press KEY | hold KEY | release KEY | mouse X Y [SCROLL] | click BUTTON[#N] | type FIELD TEXT |\n" +
-        "touch OBJECT OTHER | anim OBJECT FUNCTION | chat VIEWER TEXT | screen | quit";
+        "slide SLIDER VALUE | touch OBJECT OTHER | anim OBJECT FUNCTION | chat VIEWER TEXT | join VIEWER | emote WORD ID |\n" +
+        "screen | quit";
 
     public static void Main(string[] args)
     {
@@ -61,9 +62,12 @@ public static class Program
                 break;
             case "click": Host.Click(words[1]); Host.Frames(1); break;
             case "type": Host.Type(words[1], words.Length > 2 ? words[2] : ""); break;
+            case "slide": Host.Slide(words[1], number(words[2])); Host.Frames(1); break;
             case "touch": Host.Touch(words[1], words[2]); Host.Frames(1); break;
             case "anim": Host.Animation(words[1], words[2]); Host.Frames(1); break;
             case "chat": Host.Chat(words[1], words[2]); Host.Frames(1); break;
+            case "join": Host.Join(words[1]); Host.Frames(1); break;
+            case "emote": Host.Emote(words[1], int.Parse(words[2])); break;
             case "screen": Console.WriteLine(Host.Screen()); break;
             default: throw new FormatException();
         }

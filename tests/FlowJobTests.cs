@@ -303,7 +303,7 @@ public class FlowJobTests : GameTest
         }
         finally
         {
-            WWW.LocalHosts.Remove("itch.io");
+            System.Environment.SetEnvironmentVariable("WWW_LOCAL_HOSTS", null);
         }
         AssertNoExceptions();
     }
@@ -311,15 +311,13 @@ public class FlowJobTests : GameTest
     [Fact]
     public void F12_ErrorWindow()
     {
-        // A saved high score without the human's facts: the result screen fails on it.
-        File.WriteAllText(Path.Combine(SaveFolder, "EndlessHighScores.json"), "[ { \"LevelReached\": 3 } ]");
+        // A saved Story game past level 1 without the human's facts: the Story button's handler fails on it.
+        File.WriteAllText(Path.Combine(SaveFolder, "StoryModeData.json"), "{ \"CurentLevelID\": \"Story2\", \"LevelIDsBeatenThisPlaythrough\": [ \"Story1\" ] }");
         Host.Start(SaveFolder);
-        start("EndlessButton");
-        player.Kill(enemies()[0]);
-        Host.Seconds(2.5f);
-
+        Host.Click("StoryButton");
+        Host.Frames(1);
         Assert.Contains("NullReferenceException", Host.Find("ErrorStackTraceLabel").GetComponent<Text>().text);
-        Assert.Contains("ErrorContextLabel: 0.9.2 | " + level + " | StartArea", Host.Screen());
+        Assert.Contains("ErrorContextLabel: 0.9.2 | Story2 | UpgradeRoom", Host.Screen());
         Assert.Equal(0f, Time.timeScale);
         Host.Press(KeyCode.Escape);
         Assert.False(shown("EscMenu"));
@@ -501,7 +499,7 @@ public class FlowJobTests : GameTest
             byte[] reply = Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\nContent-Length: " + body.Length + "\r\nConnection: close\r\n\r\n" + body);
             stream.Write(reply, 0, reply.Length);
         });
-        WWW.LocalHosts["itch.io"] = ((IPEndPoint)server.LocalEndpoint).Port;
+        System.Environment.SetEnvironmentVariable("WWW_LOCAL_HOSTS", "itch.io=" + ((IPEndPoint)server.LocalEndpoint).Port);
         Host.Start(SaveFolder);
         bool loaded = false;
         Singleton<GlobalEventManager>.Instance.AddEventListener("RemoteVersionLoaded", () => loaded = true);

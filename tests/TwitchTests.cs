@@ -32,8 +32,8 @@ public class TwitchTests : GameTest
         Assert.Contains("SubscribersGuaranteedPercentageLabel: 50%", Host.Screen());
 
         Host.Frames(10);
-        Host.Find("SubscribersGuaranteedSlider").GetComponent<Slider>().value = 0.8f;
-        Host.Find("AudienceVotesOnUpgradesToggle").GetComponent<Toggle>().isOn = true;
+        Host.Slide("SubscribersGuaranteedSlider", 0.8f);
+        Host.Click("AudienceVotesOnUpgradesToggle");
         Assert.Contains("SubscribersGuaranteedPercentageLabel: 80%", Host.Screen());
 
         Host.Click("TwitchLogOutButton");
@@ -84,7 +84,8 @@ public class TwitchTests : GameTest
             byte[] answer = Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\nContent-Type: application/json\r\nContent-Length: " + body.Length + "\r\nConnection: close\r\n\r\n" + body);
             stream.Write(answer, 0, answer.Length);
         });
-        WWW.LocalHosts["tmi.twitch.tv"] = ((IPEndPoint)server.LocalEndpoint).Port;
+        Environment.SetEnvironmentVariable("WWW_LOCAL_HOSTS", "tmi.twitch.tv=" + ((IPEndPoint)server.LocalEndpoint).Port);
+        Host.Start(SaveFolder);
         var currency = Singleton<TwitchCurrencyManager>.Instance;
         try
         {
@@ -97,7 +98,7 @@ public class TwitchTests : GameTest
         }
         finally
         {
-            WWW.LocalHosts.Remove("tmi.twitch.tv");
+            Environment.SetEnvironmentVariable("WWW_LOCAL_HOSTS", null);
             server.Stop();
         }
         Assert.Equal("/group/user/streamer/chatters", path);
@@ -106,8 +107,10 @@ public class TwitchTests : GameTest
 
         int lurkerCoins = coins("lurker");
         Host.Chat("viewer", "hello");
+        Host.Join("Joiner");
         Host.Seconds(5.1f);
         Assert.True(coins("lurker") > lurkerCoins);
+        Assert.True(coins("joiner") > 0);
         Assert.True(coins("viewer") > 0);
 
         Host.Chat("viewer", "!coins");
@@ -220,16 +223,9 @@ public class TwitchTests : GameTest
     public void T7_EmotesAndCheers()
     {
         startTwitchGame();
-        TwitchChatClient.KnownEmotes["Kappa"] = 25;
-        try
-        {
-            Host.Chat("viewer", "so good Kappa");
-            Host.Frames(1);
-        }
-        finally
-        {
-            TwitchChatClient.KnownEmotes.Remove("Kappa");
-        }
+        Host.Emote("Kappa", 25);
+        Host.Chat("viewer", "so good Kappa");
+        Host.Frames(1);
         var emote = UnityEngine.Object.FindObjectOfType<TwitchAudienceEmoteSprite>();
         Assert.Equal("emote25", emote.GetComponent<SpriteRenderer>().sprite.name);
         float y = emote.transform.position.y;
@@ -306,6 +302,7 @@ public class TwitchTests : GameTest
     [Fact]
     public void BetAndCloneRefusalsAndEnvironmentKill()
     {
+        UnityEngine.Random.InitState(2);
         startTwitchGame();
         giveCoins("viewer", 250);
         Host.Chat("viewer", "!betkiller swordsman");
@@ -313,7 +310,7 @@ public class TwitchTests : GameTest
         Host.Chat("viewer", "!betkiller swordsman lots");
         Host.Chat("viewer", "!betkiller swordsman 2");
         Host.Chat("viewer", "!betkiller swordsman 1000");
-        Host.Chat("viewer", "!betkiller environment 10");
+        Host.Chat("viewer", "!betkiller other 10");
         for (int i = 0; i < 4; i++)
         {
             Host.Chat("viewer", "!clone");
@@ -326,12 +323,24 @@ public class TwitchTests : GameTest
         Assert.True(sent("viewer Bet too big: 1000, You have: "));
         Assert.True(sent("viewer Max clones reached!"));
         Assert.Equal(3, Singleton<CloneManager>.Instance.GetNumClones());
-        int before = coins("viewer");
 
-        Singleton<CharacterTracker>.Instance.GetPlayer().Kill(null);
-        Host.Frames(1);
+        // The player stands in the saw blade's way (the level is EndlessBronze2's saw blade level).
+        enterArena();
+        int before = coins("viewer");
+        FirstPersonMover player = Singleton<CharacterTracker>.Instance.GetPlayer();
+        SawBlade blade = UnityEngine.Object.FindObjectOfType<SawBlade>();
+        for (int i = 0; i < 60 && player.IsAlive(); i++)
+        {
+            player.transform.position = blade.transform.position + new Vector3(0f, -0.8f, 0f);
+            foreach (var chunk in player.GetComponentsInChildren<PicaVoxel.Chunk>())
+            {
+                Host.Touch(Host.Find("SawBladeCutArea"), chunk.gameObject);
+            }
+            Host.Frames(1);
+        }
+        Assert.False(player.IsAlive());
         Assert.Equal(before + 10, coins("viewer"));
-        Assert.Contains("WinningBetIDLabel: environment", Host.Screen());
+        Assert.Contains("WinningBetIDLabel: other", Host.Screen());
         AssertNoExceptions();
     }
 
