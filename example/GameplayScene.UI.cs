@@ -61,6 +61,10 @@ public static partial class GameplayScene
 
         var settings = root.SettingsMenu = uiAdd<SettingsMenu>("SettingsMenu", r);
         uiText("SettingsLabel", settings.transform, "Settings");
+        settings.SubtitlesToggle = uiAdd<Toggle>("SubtitlesToggle", settings.transform);
+        settings.SubtitlesToggle.onValueChanged.AddListener(value => settings.OnSubtitlesChanged());
+        uiText("SubtitlesLabel", settings.SubtitlesToggle.transform, "Subtitles");
+        settings.ResetProgressButton = uiButton("ResetProgressButton", settings.transform, "Reset progress", settings.OnResetProgressClicked).gameObject;
         uiButton("SettingsBackButton", settings.transform, "Back", settings.OnBackClicked);
 
         // Hidden until GameFlowManager.Start finds unreadable save data (GameUIRoot.Start leaves it alone).

@@ -16,8 +16,10 @@ public static partial class GameplayScene
         worldBox("ArenaFloor", null, new Vector3(0f, -0.5f, 0f), new Vector3(40f, 1f, 40f)).tag = Tags.Environment;
         worldBox("FalloutCatcher", null, new Vector3(0f, -60f, 0f), new Vector3(400f, 2f, 400f), true).AddComponent<FalloutCatcher>();
 
-        buildWorldLiftAndRooms();
+        // The arena camera updates before the lift: the enemy preview that the lift's arrival starts reads the enemies
+        // spawned with it once they have started, in the next frame.
         buildWorldCameras();
+        buildWorldLiftAndRooms();
         buildWorldGarbage();
         buildWorldAudience();
         buildWorldSpeakers();
@@ -122,6 +124,13 @@ public static partial class GameplayScene
         cameras.TitleScreenTarget = target("TitleScreenCameraTarget", new Vector3(0f, 5f, -26f), 10f, 50f);
         cameras.TitleScreenCamera = add<Camera>("TitleScreenCamera", null, cameras.TitleScreenTarget.transform.position);
         cameras.ComingUpUI = node("ComingUpUI");
+        cameras.PanHash = new ITweenHash { TimeToTravel = 1.5f };
+        // The enemy preview in the upgrade room: from enemy to enemy (they face -z), then the wide view.
+        cameras.TimeBetweenEnemyFocuses = new MinMaxRange { Min = 2f, Max = 3f };
+        cameras.EnemyFocusOffset = new Vector3(0f, 2f, -4f);
+        cameras.EnemyFocusRotation = new Vector3(15f, 0f, 0f);
+        cameras.EnemyFocusFieldOfView = 35f;
+        cameras.EnemyFocusPanHash = new ITweenHash { TimeToTravel = 1f };
     }
 
     private static void buildWorldGarbage()

@@ -15,7 +15,7 @@ public static class Program
     public static void Main(string[] args)
     {
         Host.Logged += Console.WriteLine;
-        string saveFolder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "CloneDroneArena");
+        string saveFolder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create), "CloneDroneArena");
         Host.Start(saveFolder);
         Console.WriteLine("Save data: " + saveFolder + "\n" + Help);
 

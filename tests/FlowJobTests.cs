@@ -22,6 +22,7 @@ public class FlowJobTests : GameTest
         start("EndlessButton");
         Assert.StartsWith("EndlessBronze", level);
         assertPlayerAt("StartRoomSpawnPoint");
+        Assert.Contains("Subtitles: Welcome to Endless mode!", Host.Screen());
 
         rideLift();
         Assert.True(shown("DifficultyShiftUI"));
@@ -145,12 +146,20 @@ public class FlowJobTests : GameTest
         rideLift();
         killEnemies();
         Assert.Equal("1", saved("MetagameProgress"));
-        Singleton<GameFlowManager>.Instance.ResetMetagameProgress();
+        Host.Press(KeyCode.Escape);
+        Assert.True(shown("FeedbackOverlay"));
+        Host.Click("EscSettingsButton");
+        Host.Click("ResetProgressButton");
         Host.Frames(1);
         Assert.Equal("0", saved("MetagameProgress"));
         Assert.Equal("{}", saved("Settings"));
         Assert.Equal("Story1", level);
+        Assert.Equal(Singleton<UpgradeManager>.Instance.CreateDefaultPlayerUpgrades(), data.GetPlayerUpgradeDictionary());
         assertPlayerAt("StartRoomSpawnPoint");
+        Assert.False(shown("SettingsMenu"));
+        Host.Press(KeyCode.Escape);
+        Assert.False(shown("FeedbackOverlay"));
+        Host.Press(KeyCode.Escape);
 
         FirstPersonMover dead = player;
         dead.Kill(enemies()[0]);
@@ -194,6 +203,7 @@ public class FlowJobTests : GameTest
         Assert.Equal("Story2", level);
         Assert.Equal(1, data.GetAvailableSkillPoints());
         assertPlayerAt("UpgradeRoomSpawnPoint");
+        Assert.True(shown("ComingUpUI"));
         Assert.Equal(1, Singleton<SpeechAudioManager>.Instance.GetMinListenCountOfSequence("AnnounceVictory"));
         rideLift();
         Assert.False(shown("TutorialOverlay"));
@@ -254,6 +264,7 @@ public class FlowJobTests : GameTest
     {
         Host.Click("OptionsButton");
         Assert.True(shown("SettingsMenu"));
+        Assert.False(shown("ResetProgressButton"));
         Host.Click("SettingsBackButton");
         Host.Click("CreditsButton");
         Application.OpenedURLs.Clear();
@@ -403,6 +414,20 @@ public class FlowJobTests : GameTest
         Assert.Equal(1f, Time.timeScale);
         Host.Press(KeyCode.Escape);
         Assert.Equal(0f, Time.timeScale);
+        Host.Press(KeyCode.Escape);
+
+        // Down in the upgrade room, the arena camera previews the next level's enemies one after another.
+        rideLift();
+        Assert.True(shown("ComingUpUI"));
+        var focused = new HashSet<Character>();
+        for (int i = 0; i < 500; i++)
+        {
+            Host.Frames(1);
+            focused.UnionWith(enemies().Where(e => (e.transform.position + new Vector3(0f, 2f, -4f) - arenaCamera.transform.position).magnitude < 0.01f));
+        }
+        Assert.True(focused.Count >= 2);
+        rideLift();
+        Assert.False(shown("ComingUpUI"));
         AssertNoExceptions();
     }
 

@@ -28,6 +28,7 @@ public class TwitchTests : GameTest
         Assert.True(Singleton<TwitchManager>.Instance.IsConnected());
         Assert.False(Host.Find("TwitchLoginScreen").activeSelf);
         Assert.True(Host.Find("TwitchGameSetupScreen").activeInHierarchy);
+        Assert.True(Host.Find("TwitchModeSidebar").activeSelf);
         Assert.Contains("TwitchUsernameLabel: streamer", Host.Screen());
         Assert.Contains("SubscribersGuaranteedPercentageLabel: 50%", Host.Screen());
 
@@ -40,6 +41,7 @@ public class TwitchTests : GameTest
         Assert.False(Singleton<TwitchManager>.Instance.IsConnected());
         Assert.True(Host.Find("TwitchLoginScreen").activeInHierarchy);
         Assert.False(Host.Find("TwitchGameSetupScreen").activeSelf);
+        Assert.False(Host.Find("TwitchModeSidebar").activeSelf);
         Assert.Equal("", Host.Find("TwitchUsernameInput").GetComponent<InputField>().text);
         Host.Click("TwitchExitButton");
         Assert.False(Host.Find("TwitchSetupScreen").activeSelf);
@@ -59,6 +61,7 @@ public class TwitchTests : GameTest
         Assert.Equal(GameMode.Twitch, Singleton<GameFlowManager>.Instance.GetCurrentGameMode());
         Assert.False(Host.Find("TitleScreenUI").activeSelf);
         Assert.True(Host.Find("TwitchKillerBetPoolDisplay").activeSelf);
+        Assert.True(Host.Find("TwitchModeSidebar").activeSelf);
         Assert.False(Host.Find("KillerBetLabel").activeSelf);
         Assert.StartsWith("Endless", Singleton<LevelManager>.Instance.GetLastSpawnedLevelID());
 
@@ -247,10 +250,13 @@ public class TwitchTests : GameTest
     [Fact]
     public void T8_AudienceVotesOnEnemies()
     {
-        UnityEngine.Random.InitState(2);
+        UnityEngine.Random.InitState(1);
         startTwitchGame();
-        Assert.Equal("EndlessBronze2", Singleton<LevelManager>.Instance.GetLastSpawnedLevelID());
-        Singleton<TwitchManager>.Instance.StartEnemyVoting();
+        enterArena();
+        foreach (Character enemy in Singleton<CharacterTracker>.Instance.GetEnemyCharacters())
+        {
+            enemy.Kill(Singleton<CharacterTracker>.Instance.GetPlayer());
+        }
         Host.Frames(1);
         Assert.True(Host.Find("TwitchEnemyVoteUI").activeSelf);
 
@@ -267,6 +273,10 @@ public class TwitchTests : GameTest
 
         Host.Click("VoteContinueButton");
         Assert.False(Host.Find("TwitchEnemyVoteUI").activeSelf);
+        Host.Seconds(2f);
+        Host.Touch(Host.Find("Lift"), Singleton<CharacterTracker>.Instance.GetPlayer().gameObject);
+        Host.Seconds(6f);
+        Assert.Equal(ArenaLiftPosition.UpgradeRoom, Singleton<ArenaLiftManager>.Instance.GetLiftTarget());
         AssertNoExceptions();
     }
 

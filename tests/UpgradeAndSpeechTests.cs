@@ -148,6 +148,10 @@ public class UpgradeAndSpeechTests : GameTest
         Text subtitles = Host.Find("Subtitles").GetComponent<Text>();
         Singleton<GlobalEventManager>.Instance.AddEventListener("SpeechSentenceStarted", () => said.Add(subtitles.text));
         Host.Click("StoryButton");
+        Host.Seconds(6f);
+        Assert.Equal(new[] { "Welcome to the arena, folks!", "A fresh human mind in a fresh robot body." }, said);
+
+        said.Clear();
         winRound();
         Host.Seconds(3f);
         string victory = playCounts().Keys.Single(name => name.StartsWith("GenericVictory"));
@@ -161,6 +165,27 @@ public class UpgradeAndSpeechTests : GameTest
         Host.Seconds(3f);
         string nextVictory = playCounts().Keys.Single(name => name.StartsWith("GenericVictory") && name != victory);
         Assert.Equal(Sentences[nextVictory].Append("Floor spikes! Watch your step."), said);
+        AssertNoExceptions();
+    }
+
+    [Fact]
+    public void SubtitlesTurnedOffInTheSettings()
+    {
+        var said = new List<string>();
+        Text subtitles = Host.Find("Subtitles").GetComponent<Text>();
+        Singleton<GlobalEventManager>.Instance.AddEventListener("SpeechSentenceStarted", () => said.Add(Singleton<SpeechAudioManager>.Instance.GetCurrentSentence().SpeechText + "|" + subtitles.text));
+        Host.Click("StoryButton");
+        Host.Press(KeyCode.Escape);
+        Host.Click("EscSettingsButton");
+        Host.Click("SubtitlesToggle");
+        Host.Press(KeyCode.Escape);
+        Host.Press(KeyCode.Escape);
+        Host.Seconds(6f);
+        Assert.Equal(new[] { "Welcome to the arena, folks!|", "A fresh human mind in a fresh robot body.|" }, said);
+
+        Host.Start(SaveFolder);
+        Host.Click("OptionsButton");
+        Assert.False(Host.Find("SubtitlesToggle").GetComponent<Toggle>().isOn);
         AssertNoExceptions();
     }
 

@@ -53,11 +53,13 @@ public class ArenaCameraManager : Singleton<ArenaCameraManager>
     {
         if (Singleton<ArenaLiftManager>.Instance.GetLiftTarget() == ArenaLiftPosition.UpgradeRoom)
         {
+            SetArenaPreviewModeActive(true);
         }
     }
 
     private void onArenaLiftArrived()
     { 
+        SetArenaPreviewModeActive(Singleton<ArenaLiftManager>.Instance.GetLiftTarget() == ArenaLiftPosition.UpgradeRoom);
     }
 
     private void onGameRestarted()

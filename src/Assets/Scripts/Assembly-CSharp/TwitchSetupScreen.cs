@@ -47,6 +47,7 @@ public class TwitchSetupScreen : MonoBehaviour {
 	void showSetupScreen() {
 		LoginScreen.Hide();
 		GameSetupScreen.SetActive( true );
+		Singleton<GameUIRoot>.Instance.TwitchModeSidebar.Show();
 		_setupScreenEnterTime = Time.time;
 
 		UsernameLabel.text = Singleton<TwitchManager>.Instance.GetUserName();

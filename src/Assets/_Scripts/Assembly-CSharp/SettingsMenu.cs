@@ -1,8 +1,16 @@
 using UnityEngine;
+using UnityEngine.UI;
 
 public class SettingsMenu : MonoBehaviour {
+	public GameObject ResetProgressButton;
+	public Toggle SubtitlesToggle;
+
 	public void Show() {
 		this.gameObject.SetActive( true );
+
+		// The reset needs a running game: at the title screen, where Options opens this menu too, it is not offered.
+		ResetProgressButton.SetActive( !Singleton<GameUIRoot>.Instance.TitleScreenUI.gameObject.activeSelf );
+		SubtitlesToggle.isOn = Singleton<SettingsManager>.Instance.ShouldShowSubtitles();
 	}
 
 	public void Hide() {
@@ -11,5 +19,13 @@ public class SettingsMenu : MonoBehaviour {
 
 	public void OnBackClicked() {
 		Hide();
+	}
+
+	public void OnResetProgressClicked() {
+		Singleton<GameFlowManager>.Instance.ResetMetagameProgress();
+	}
+
+	public void OnSubtitlesChanged() {
+		Singleton<SettingsManager>.Instance.SetShowSubtitles( SubtitlesToggle.isOn );
 	}
 }

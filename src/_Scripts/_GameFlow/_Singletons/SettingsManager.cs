@@ -23,6 +23,11 @@ public class SettingsManager : Singleton<SettingsManager> {
 		return getSetting("ShowSubtitles", true);
 	}
 
+	public void SetShowSubtitles(bool value) {
+		_settings["ShowSubtitles"] = value;
+		save();
+	}
+
 	public bool HasSeenTutorialOverlay() {
 		return getSetting("HasSeenTutorialOverlay", false);
 	}

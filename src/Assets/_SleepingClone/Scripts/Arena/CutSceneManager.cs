@@ -35,6 +35,7 @@ public class CutSceneManager : Singleton<CutSceneManager>
         player.GetCharacterModel().DestroyConstructionProps();
         player.GetComponent<PlayerInputController>().enabled = true;
         player.PlayCloneActivationAnimation();
+        Singleton<GameFlowManager>.Instance.PlayCurrentLevelIntroSpeech();
     }
 
     public AudioClipDefinition[] GetAndClearMusicOverride()

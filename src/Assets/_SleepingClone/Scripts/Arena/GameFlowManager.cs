@@ -473,6 +473,10 @@ public class GameFlowManager : Singleton<GameFlowManager>
                 {
                     Singleton<ReturnToElevatorManager>.Instance.StartReturnSpeechTimer();
                 }
+                else
+                {
+                    Singleton<TwitchManager>.Instance.StartEnemyVoting();
+                }
 
                 Singleton<GarbageManager>.Instance.ScheduleGarbageCollection();
             }          
