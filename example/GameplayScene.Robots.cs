@@ -86,7 +86,7 @@ public static partial class GameplayScene
         swordsmanAI.HorzinotalCursorMovementPerRelativeRotation = 0.1f;
         swordsmanAI.WaitBetweenAttacks = robotsRange(1f, 2f);
         swordsmanAI.WaitBetweenJumps = noJumps;
-        enemies.Add(robotsEnemy(swordsman, EnemyType.Swordsman, "Swordsman", "swordsman", 50, "SwordsmanTaunt"));
+        enemies.Add(robotsEnemy(swordsman, EnemyType.Swordsman, "Swordsman", "Swordsman", 50, "SwordsmanTaunt"));
 
         var bowman = robotsHumanoid("Bowman", new Color(0.2f, 0.65f, 0.25f), new Color(0.2f, 0.65f, 0.25f), false);
         bowman.GetComponent<PreconfiguredUpgradeCollection>().Upgrades = new[] { new UpgradeTypeAndLevel { UpgradeType = UpgradeType.BowUnlock } };

@@ -385,23 +385,27 @@ public class FlowJobTests : GameTest
         Assert.False(shown("ComingUpUI"));
 
         // The sword cuts an enemy placed in front: the game slows for a moment and the player's camera shakes.
-        Character enemy = enemies()[0];
-        enemy.transform.position = player.transform.position + player.transform.forward;
-        enemy.transform.rotation = Quaternion.LookRotation(-player.transform.forward);
-        Host.Mouse(5f, 0f);
-        Host.Frames(2);
-        Host.Press(KeyCode.Mouse0);
-        Host.Frames(1);
-        Host.Animation("PlayerUpperBody", "OnSwordSwingStarted");
-        for (int i = 0; i < 3 && Time.timeScale == 1f; i++)
+        void cutEnemyInFront()
         {
-            foreach (var chunk in enemy.GetComponentsInChildren<PicaVoxel.Chunk>())
-            {
-                Host.Touch(player.GetCharacterModel().SwordHitArea.gameObject, chunk.gameObject);
-            }
-            Host.Mouse(-2.5f, 0f);
+            Character enemy = enemies()[0];
+            enemy.transform.position = player.transform.position + player.transform.forward;
+            enemy.transform.rotation = Quaternion.LookRotation(-player.transform.forward);
+            Host.Mouse(5f, 0f);
+            Host.Frames(2);
+            Host.Press(KeyCode.Mouse0);
             Host.Frames(1);
+            Host.Animation("PlayerUpperBody", "OnSwordSwingStarted");
+            for (int i = 0; i < 3 && Time.timeScale == 1f; i++)
+            {
+                foreach (var chunk in enemy.GetComponentsInChildren<PicaVoxel.Chunk>())
+                {
+                    Host.Touch(player.GetCharacterModel().SwordHitArea.gameObject, chunk.gameObject);
+                }
+                Host.Mouse(-2.5f, 0f);
+                Host.Frames(1);
+            }
         }
+        cutEnemyInFront();
         Assert.Equal(0.7f, Time.timeScale, 3);
         Assert.NotEqual(Vector3.zero, Host.Find("PlayerCamera").transform.localPosition);
         Host.Seconds(0.4f);
@@ -426,6 +430,16 @@ public class FlowJobTests : GameTest
             focused.UnionWith(enemies().Where(e => (e.transform.position + new Vector3(0f, 2f, -4f) - arenaCamera.transform.position).magnitude < 0.01f));
         }
         Assert.True(focused.Count >= 2);
+
+        // With a clone in the clone room, whose camera has a shaker too, the player's own camera still shakes.
+        UseUpgradeStation();
+        ClickUpgrade(UpgradeType.Clone);
+        Host.Seconds(4.5f);
+        Host.Animation("UpgradeRobot", "ReleasePlayerAfterClone");
+        Host.Seconds(1f);
+        cutEnemyInFront();
+        Assert.NotEqual(Vector3.zero, Host.Find("PlayerCamera").transform.localPosition);
+        Host.Seconds(1f);
         rideLift();
         Assert.False(shown("ComingUpUI"));
         AssertNoExceptions();

@@ -192,6 +192,8 @@ public class TwitchTests : GameTest
         startTwitchGame();
         giveCoins("alice", 60);
         giveCoins("bob", 60);
+        giveCoins("carol", 60);
+        Host.Chat("carol", "!clone");
         int aliceCoins = coins("alice");
         int bobCoins = coins("bob");
 
@@ -207,8 +209,10 @@ public class TwitchTests : GameTest
         Assert.Contains("BetAmountLabel: 20", screen);
         Assert.Contains("BetNameLabel: bowman", screen);
 
-        Character swordsman = Singleton<CharacterTracker>.Instance.GetEnemyCharacters().First(enemy => enemy.SpawnID == "swordsman");
-        Singleton<CharacterTracker>.Instance.GetPlayer().Kill(swordsman);
+        // The killer's SpawnID has capitals; the bets are on its lower-cased name.
+        Character swordsman = Singleton<CharacterTracker>.Instance.GetEnemyCharacters().First(enemy => enemy.SpawnID == "Swordsman");
+        FirstPersonMover player = Singleton<CharacterTracker>.Instance.GetPlayer();
+        player.Kill(swordsman);
         Host.Frames(1);
         Assert.Equal(aliceCoins + 10, coins("alice"));
         Assert.Equal(bobCoins - 10, coins("bob"));
@@ -219,6 +223,13 @@ public class TwitchTests : GameTest
         Host.Seconds(3.5f);
         Assert.Contains("BetWinUsernameText: alice", Host.Screen());
         Assert.Contains("BetWinAmountText: 30", Host.Screen());
+
+        // The clone takes over once the bet display is done (1 s after its 3.5 s), not after the usual 2 s; the
+        // first 2 s of either are in slow motion.
+        Host.Seconds(1.5f);
+        Assert.Same(player, Singleton<CharacterTracker>.Instance.GetPlayer());
+        Host.Seconds(1.5f);
+        Assert.NotSame(player, Singleton<CharacterTracker>.Instance.GetPlayer());
         AssertNoExceptions();
     }
 

@@ -14,13 +14,13 @@ public class UpgradeAndSpeechTests : GameTest
     {
         Host.Click("StoryButton");
         winRound();
-        useUpgradeStation();
+        UseUpgradeStation();
         Animator robot = Host.Find("UpgradeRobot").GetComponent<Animator>();
         Assert.True(robot.GetBool("GrabPlayer"));
         Assert.Equal(Host.Find("UpgradeRobotHand").transform, player().transform.parent);
         Assert.True(Host.Find("UpgradeUI").activeSelf);
 
-        clickUpgrade(UpgradeType.BowUnlock);
+        ClickUpgrade(UpgradeType.BowUnlock);
         Host.Seconds(1.5f);
         Assert.False(Host.Find("UpgradeUI").activeSelf);
         Assert.Equal("PerformUpgrade", robot.CurrentState);
@@ -31,7 +31,7 @@ public class UpgradeAndSpeechTests : GameTest
 
         // Closed without an upgrade: released at once.
         Host.Click("TutorialOverlayBowOKButton");
-        useUpgradeStation();
+        UseUpgradeStation();
         Host.Click("UpgradeCancelButton");
         Assert.Equal(Singleton<WorldRoot>.Instance.transform, player().transform.parent);
         Assert.False(robot.GetBool("GrabPlayer"));
@@ -43,13 +43,13 @@ public class UpgradeAndSpeechTests : GameTest
     {
         Host.Click("StoryButton");
         winRound();
-        useUpgradeStation();
+        UseUpgradeStation();
         UpgradeManager upgrades = Singleton<UpgradeManager>.Instance;
 
-        clickUpgrade(UpgradeType.ArrowWidth); // needs the bow
+        ClickUpgrade(UpgradeType.ArrowWidth); // needs the bow
         Assert.Equal(1, upgrades.GetAvailableSkillPoints());
-        clickUpgrade(UpgradeType.BowUnlock);
-        clickUpgrade(UpgradeType.ArrowWidth); // no point left
+        ClickUpgrade(UpgradeType.BowUnlock);
+        ClickUpgrade(UpgradeType.ArrowWidth); // no point left
         Assert.Equal(0, upgrades.GetAvailableSkillPoints());
         Assert.Equal(1, upgrades.GetPlayerUpgradeLevel(UpgradeType.BowUnlock));
         Assert.Equal(0, upgrades.GetPlayerUpgradeLevel(UpgradeType.ArrowWidth));
@@ -71,11 +71,11 @@ public class UpgradeAndSpeechTests : GameTest
         Host.Click("StoryButton");
         winRound();
         Singleton<UpgradeManager>.Instance.SetAvailableSkillPoints(4); // as after four won rounds
-        useUpgradeStation();
+        UseUpgradeStation();
 
         for (int i = 0; i < 4; i++)
         {
-            clickUpgrade(UpgradeType.EnergyRecharge);
+            ClickUpgrade(UpgradeType.EnergyRecharge);
         }
         Assert.Equal(3, Singleton<UpgradeManager>.Instance.GetPlayerUpgradeLevel(UpgradeType.EnergyRecharge));
         Assert.Equal(1, Singleton<UpgradeManager>.Instance.GetAvailableSkillPoints());
@@ -89,8 +89,8 @@ public class UpgradeAndSpeechTests : GameTest
     {
         Host.Click("StoryButton");
         winRound();
-        useUpgradeStation();
-        clickUpgrade(UpgradeType.Clone);
+        UseUpgradeStation();
+        ClickUpgrade(UpgradeType.Clone);
         Host.Seconds(1.5f);
         Assert.Equal("MakeClone", Host.Find("UpgradeRobot").GetComponent<Animator>().CurrentState);
         Host.Seconds(3f);
@@ -114,8 +114,8 @@ public class UpgradeAndSpeechTests : GameTest
         for (int i = 0; i < 2; i++)
         {
             winRound();
-            useUpgradeStation();
-            clickUpgrade(UpgradeType.Clone);
+            UseUpgradeStation();
+            ClickUpgrade(UpgradeType.Clone);
             Host.Seconds(4f);
             Host.Animation("UpgradeRobot", "ReleasePlayerAfterClone");
         }
@@ -283,25 +283,6 @@ public class UpgradeAndSpeechTests : GameTest
         killEnemies();
         Host.Seconds(3f);
         rideLift();
-    }
-
-    // A walk from the lift to the station and E; the robot takes the player, and its animation moves the camera.
-    private static void useUpgradeStation()
-    {
-        Host.Hold(KeyCode.W);
-        Host.Seconds(1f);
-        Host.Release(KeyCode.W);
-        Host.Press(KeyCode.E);
-        Host.Seconds(1.5f);
-        Host.Animation("UpgradeRobot", "ReparentPlayerCamera");
-        Host.Seconds(1.5f);
-    }
-
-    // The icons all have one name: the Nth of them, as a person at the program clicks it.
-    private static void clickUpgrade(UpgradeType type)
-    {
-        List<UpgradeUIIcon> icons = Object.FindObjectsOfType<UpgradeUIIcon>().ToList();
-        Host.Click("UpgradeIcon(Clone)#" + (icons.FindIndex(icon => icon.GetDescription().UpgradeType == type) + 1));
     }
 
     // The saved play counts of the speech sequences.

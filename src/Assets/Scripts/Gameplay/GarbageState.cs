@@ -1,4 +1,5 @@
-// None: not garbage (yet), e.g. a living character.
+// None: only a new target's default. GarbageManager.DestroyAllGarbage destroys every target that is not Sorted, so a
+// living character is given Sorted.
 public enum GarbageState
 {
 	None,

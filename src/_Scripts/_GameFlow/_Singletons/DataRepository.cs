@@ -9,7 +9,7 @@ using Newtonsoft.Json;
 /// </summary>
 public class DataRepository : Singleton<DataRepository> {
 
-    private readonly List<string> _loadedDataCorruptWithNoRecovery = new List<string>();
+    private List<string> _loadedDataCorruptWithNoRecovery = new List<string>();
 
     public bool TryLoad<T>(string key, out T data) {
         if (!File.Exists(getPath(key))) {

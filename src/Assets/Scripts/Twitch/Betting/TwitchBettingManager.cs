@@ -128,7 +128,7 @@ public class TwitchBettingManager : Singleton<TwitchBettingManager>
     }
 
     public float SettleKillerBetAndGetUIWaitTime(Character playerKiller) {
-        string killName = playerKiller != null ? playerKiller.SpawnID : EnvironmentKillerID;
+        string killName = playerKiller != null ? playerKiller.SpawnID.ToLower() : EnvironmentKillerID;
         if (_killerBets == null) {
             return 0;
         }

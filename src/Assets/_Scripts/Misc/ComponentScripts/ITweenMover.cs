@@ -15,7 +15,7 @@ public class ITweenMover : MonoBehaviour
 		public Action OnComplete;
 	}
 	
-	private readonly Dictionary<string, Tween> _tweens = new Dictionary<string, Tween>();
+	private Dictionary<string, Tween> _tweens = new Dictionary<string, Tween>();
 	
 	// World position.
 	public void MoveTo(Vector3 target, ITweenHash hash, Action onComplete = null)

@@ -7,7 +7,7 @@ public class PooledPrefabReference : MonoBehaviour
 	
 	private bool _deactivateAtEndOfFrame;
 	
-	internal void DeactivateAtEndOfFrame()
+	public void DeactivateAtEndOfFrame()
 	{
 		_deactivateAtEndOfFrame = true;
 	}

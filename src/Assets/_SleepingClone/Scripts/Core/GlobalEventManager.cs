@@ -11,7 +11,7 @@ public class GlobalEventManager : Singleton<GlobalEventManager>
         public bool Once;
     }
 
-    private readonly Dictionary<string, List<Listener>> _listeners = new Dictionary<string, List<Listener>>();
+    private Dictionary<string, List<Listener>> _listeners = new Dictionary<string, List<Listener>>();
 
     public void AddEventListener(string eventName, Action callback)
     {

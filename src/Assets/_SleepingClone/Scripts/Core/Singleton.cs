@@ -17,8 +17,12 @@ public class Singleton<T> : MonoBehaviour where T : MonoBehaviour
         }
     }
 
+    // The first object woken is the instance; another takes over only once it is destroyed.
     public virtual void Awake()
     {
-        _instance = this as T;
+        if (_instance == null)
+        {
+            _instance = this as T;
+        }
     }
 }
