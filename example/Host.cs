@@ -32,7 +32,8 @@ public static class Host
         WWW.LocalHosts.Clear();
         foreach (string host in (Environment.GetEnvironmentVariable("WWW_LOCAL_HOSTS") ?? "").Split(',', StringSplitOptions.RemoveEmptyEntries))
         {
-            WWW.LocalHosts[host.Split('=')[0]] = int.Parse(host.Split('=')[1]);
+            string[] nameAndPort = host.Split('=');
+            WWW.LocalHosts[nameAndPort[0]] = int.Parse(nameAndPort[1]);
         }
         TwitchChatClient.KnownEmotes.Clear();
         Directory.CreateDirectory(saveFolder);

@@ -24,8 +24,7 @@ public class SettingsManager : Singleton<SettingsManager> {
 	}
 
 	public void SetShowSubtitles(bool value) {
-		_settings["ShowSubtitles"] = value;
-		save();
+		setSetting("ShowSubtitles", value);
 	}
 
 	public bool HasSeenTutorialOverlay() {
@@ -73,8 +72,8 @@ public class SettingsManager : Singleton<SettingsManager> {
 		return _settings.TryGetValue(name, out value) ? value : defaultValue;
 	}
 
-	private void setSetting(string name) {
-		_settings[name] = true;
+	private void setSetting(string name, bool value = true) {
+		_settings[name] = value;
 		save();
 	}
 
