@@ -76,7 +76,7 @@ public static partial class GameplayScene
         player.gameObject.AddComponent<PlayerInputController>();
         Singleton<GameFlowManager>.Instance.PlayerPrefab = player;
 
-        // No physics lands a jump here, so the AI doesn't jump.
+        // No physics lands a jump here, so the AI doesn't jump, nor jump again in the air to kick.
         var noJumps = robotsRange(1000f, 1000f);
 
         var swordsman = robotsHumanoid("Swordsman", new Color(0.8f, 0.2f, 0.15f), new Color(0.8f, 0.2f, 0.15f), false);
@@ -86,6 +86,7 @@ public static partial class GameplayScene
         swordsmanAI.HorzinotalCursorMovementPerRelativeRotation = 0.1f;
         swordsmanAI.WaitBetweenAttacks = robotsRange(1f, 2f);
         swordsmanAI.WaitBetweenJumps = noJumps;
+        swordsmanAI.JumpKickFrequency = noJumps;
         enemies.Add(robotsEnemy(swordsman, EnemyType.Swordsman, "Swordsman", "Swordsman", 50, "SwordsmanTaunt"));
 
         var bowman = robotsHumanoid("Bowman", new Color(0.2f, 0.65f, 0.25f), new Color(0.2f, 0.65f, 0.25f), false);
@@ -96,6 +97,7 @@ public static partial class GameplayScene
         bowmanAI.VerticalCursorMovementPerRelativeRotation = 0.1f;
         bowmanAI.WaitBetweenAttacks = robotsRange(1.5f, 3f);
         bowmanAI.WaitBetweenJumps = noJumps;
+        bowmanAI.JumpKickFrequency = noJumps;
         bowmanAI.AttackDuration = robotsRange(0.6f, 1f);
         bowmanAI.AimHeightRange = robotsRange(0f, 0.2f);
         bowmanAI.UsePredictiveAiming = true;

@@ -59,6 +59,42 @@ public class EnemyTests : GameTest
         AssertNoExceptions();
     }
 
+    // The upgrade room's preview makes each humanoid enemy of the next level jump, kick and swing; once the host reports
+    // their landings, the swordsmen fight on as before.
+    [Fact]
+    public void E2_SwordsmenStrikeAgainAfterThePreviewsJump()
+    {
+        FirstPersonMover player = startStory();
+        enterArena(player);
+        foreach (Character enemy in enemies())
+        {
+            enemy.Kill(player);
+        }
+        Host.Seconds(1.5f);
+        Host.Touch(Host.Find("Lift"), player.gameObject);
+        // The player stays until the garbage robots are done, as a ride up destroys the garbage that they carry.
+        FirstPersonMover swordsman = null;
+        Assert.True(waitFor(30f, () => Object.FindObjectsOfType<GarbageRobot>().Length == 0 &&
+            (swordsman = (FirstPersonMover)enemies().FirstOrDefault(enemy => enemy.name.StartsWith("Swordsman") && ((FirstPersonMover)enemy).IsJumping())) != null));
+        Host.Touch(Host.Find("Lift"), player.gameObject);
+        Host.Seconds(6);
+        foreach (Character enemy in enemies())
+        {
+            Host.Touch(enemy.GetComponentInChildren<FloorTriggerProbe>().gameObject, Host.Find("ArenaFloor"));
+        }
+
+        Animator upper = swordsman.GetCharacterModel().UpperAnimator;
+        string last = null;
+        int strikes = 0;
+        Assert.True(waitFor(15f, () =>
+        {
+            strikes += upper.CurrentState == "ReadyStrike" && last != "ReadyStrike" ? 1 : 0;
+            last = upper.CurrentState;
+            return strikes > 1;
+        }));
+        AssertNoExceptions();
+    }
+
     [Fact]
     public void E3_BowmanKeepsDistanceAimsWithLeadDrawsAndReleases()
     {
