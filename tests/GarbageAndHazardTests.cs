@@ -108,6 +108,27 @@ public class GarbageAndHazardTests : GameTest
         AssertNoExceptions();
     }
 
+    // A ride up while a garbage robot holds a piece: the ride destroys the piece, and the robot goes on without it.
+    [Fact]
+    public void G4_RideUpWhileAGarbageRobotHoldsAPiece()
+    {
+        Random.InitState(1);
+        enterArena();
+        winRound();
+        Host.Touch(Host.Find("Lift"), _player.gameObject);
+        Host.Seconds(6);
+        for (int i = 0; i < 30 && !Object.FindObjectsOfType<GarbageRobot>().Any(robot => robot.HasGarbageAttached()); i++)
+        {
+            Host.Seconds(0.5f);
+        }
+        Assert.Contains(Object.FindObjectsOfType<GarbageRobot>(), robot => robot.HasGarbageAttached());
+
+        Host.Touch(Host.Find("Lift"), _player.gameObject);
+        Host.Seconds(20);
+        Assert.Empty(Object.FindObjectsOfType<GarbageRobot>());
+        AssertNoExceptions();
+    }
+
     [Fact]
     public void H1_SawBlade()
     {

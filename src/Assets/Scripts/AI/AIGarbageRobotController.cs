@@ -36,6 +36,10 @@ public class AIGarbageRobotController:AIController
 			_garbageRobot.SetAttackKeyDown(true);
 			_timeToSwitchTarget = Time.time + WaitAfterPickingUpGarbage;
 		}
+		else if (!_flyingToGarbage)
+		{
+			_timeToSwitchTarget = Time.time + WaitAfterPickingUpGarbage;
+		}
 	}
 
 	public GarbageTarget GetGarbageTarget()

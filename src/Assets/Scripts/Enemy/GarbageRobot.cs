@@ -100,6 +100,8 @@ public class GarbageRobot : Character
             return;
         }
 
+        _attachedGarbagePieces.RemoveAll(garbagePiece => garbagePiece == null);
+
         if (_attackKeyDown)
         {
             _attackKeyDown = false;
