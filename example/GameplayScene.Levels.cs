@@ -166,7 +166,7 @@ public static partial class GameplayScene
         plane.SpikePosOffsetZ = 2f;
         plane.TimeBetweenWaves = 10f;
         plane.ChanceForSpike = 0.3f;
-        plane.TimeToTraverseArena = 0.2f;
+        plane.TimeToTraverseArena = 3f;
     }
 
     // H3: a jump pad (JumpPad(Clone)) that launches whoever lands on it.

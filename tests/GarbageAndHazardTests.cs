@@ -191,8 +191,8 @@ public class GarbageAndHazardTests : GameTest
         Assert.True(spikes[3].gameObject.activeSelf);
         Assert.True(activeVoxels(enemy) < voxels);
 
-        // A wave of the spike plane stabs pooled spikes up over its spike area.
-        Host.Seconds(9.8f);
+        // A wave of the spike plane stabs pooled spikes up over its spike area, a row at a time as it crosses the arena.
+        Host.Seconds(11.5f);
         FloorSpike[] waveSpikes = Object.FindObjectsOfType<FloorSpike>().Where(spike => spike.name == "FloorSpike(Clone)").ToArray();
         Assert.NotEmpty(waveSpikes);
         Bounds area = Host.Find("FloorSpikeArea").GetComponent<Collider>().bounds;

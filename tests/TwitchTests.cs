@@ -199,6 +199,7 @@ public class TwitchTests : GameTest
 
         Host.Chat("alice", "!betkiller swordsman 20");
         Host.Chat("bob", "!betkiller bowman 10");
+        Host.Chat("carol", "!betkiller swordsman 10");
         Host.Frames(1);
         Assert.True(sent("alice DxCat Bet Placed! DxCat"));
         Assert.Equal(aliceCoins - 20, coins("alice"));
@@ -206,7 +207,7 @@ public class TwitchTests : GameTest
         Assert.True(Host.Find("KillerBetLabel").activeSelf);
         string screen = Host.Screen();
         Assert.Contains("BetNameLabel: swordsman", screen);
-        Assert.Contains("BetAmountLabel: 20", screen);
+        Assert.Contains("BetAmountLabel: 30", screen);
         Assert.Contains("BetNameLabel: bowman", screen);
 
         // The killer's SpawnID has capitals; the bets are on its lower-cased name.
@@ -214,21 +215,22 @@ public class TwitchTests : GameTest
         FirstPersonMover player = Singleton<CharacterTracker>.Instance.GetPlayer();
         player.Kill(swordsman);
         Host.Frames(1);
-        Assert.Equal(aliceCoins + 10, coins("alice"));
+        Assert.Equal(aliceCoins + 7, coins("alice"));
         Assert.Equal(bobCoins - 10, coins("bob"));
         Assert.Empty(Singleton<TwitchBettingManager>.Instance.GetKillerBetAmounts());
         Assert.False(Host.Find("KillerBetLabel").activeSelf);
         Assert.Contains("WinningBetIDLabel: swordsman", Host.Screen());
-        Assert.Contains("PrizePoolNumberLabel: 30", Host.Screen());
+        Assert.Contains("PrizePoolNumberLabel: 40", Host.Screen());
         Host.Seconds(3.5f);
         Assert.Contains("BetWinUsernameText: alice", Host.Screen());
-        Assert.Contains("BetWinAmountText: 30", Host.Screen());
+        Assert.Contains("BetWinAmountText: 27", Host.Screen());
+        Assert.Contains("BetWinUsernameText: carol", Host.Screen());
 
-        // The clone takes over once the bet display is done (1 s after its 3.5 s), not after the usual 2 s; the
-        // first 2 s of either are in slow motion.
-        Host.Seconds(1.5f);
+        // The clone takes over once the bet display is done (1 s after its 4 s: 0.5 s for each winner shown), not
+        // after the usual 2 s; the first 2 s of either are in slow motion.
+        Host.Seconds(3f);
         Assert.Same(player, Singleton<CharacterTracker>.Instance.GetPlayer());
-        Host.Seconds(1.5f);
+        Host.Seconds(0.5f);
         Assert.NotSame(player, Singleton<CharacterTracker>.Instance.GetPlayer());
         AssertNoExceptions();
     }
@@ -255,6 +257,14 @@ public class TwitchTests : GameTest
         Assert.True(cheer.Particles100.activeSelf);
         Host.Seconds(6f);
         Assert.Null(UnityEngine.Object.FindObjectOfType<AudienceCheerAnimator>());
+
+        // More cheers at once than the audience has members: each is shown.
+        for (int i = 0; i < 25; i++)
+        {
+            Host.Chat("viewer" + i, "go cheer100");
+        }
+        Host.Frames(1);
+        Assert.Equal(25, UnityEngine.Object.FindObjectsOfType<AudienceCheerAnimator>().Length);
         AssertNoExceptions();
     }
 

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using Newtonsoft.Json;
@@ -14,6 +15,7 @@ public class UpgradeAndSpeechTests : GameTest
     {
         Host.Click("StoryButton");
         winRound();
+        Singleton<UpgradeManager>.Instance.SetAvailableSkillPoints(2); // as after two won rounds
         UseUpgradeStation();
         Animator robot = Host.Find("UpgradeRobot").GetComponent<Animator>();
         Assert.True(robot.GetBool("GrabPlayer"));
@@ -21,6 +23,7 @@ public class UpgradeAndSpeechTests : GameTest
         Assert.True(Host.Find("UpgradeUI").activeSelf);
 
         ClickUpgrade(UpgradeType.BowUnlock);
+        ClickUpgrade(UpgradeType.KickUnlock);
         Host.Seconds(1.5f);
         Assert.False(Host.Find("UpgradeUI").activeSelf);
         Assert.Equal("PerformUpgrade", robot.CurrentState);
@@ -28,10 +31,13 @@ public class UpgradeAndSpeechTests : GameTest
         Assert.Equal(Singleton<WorldRoot>.Instance.transform, player().transform.parent);
         Host.Seconds(1.5f);
         Assert.True(Host.Find("TutorialOverlayBow").activeSelf);
+        Assert.True(Host.Find("TutorialOverlayKick").activeSelf);
 
         // Closed without an upgrade: released at once.
         Host.Click("TutorialOverlayBowOKButton");
+        Host.Click("TutorialOverlayKickOKButton");
         UseUpgradeStation();
+        Assert.True(robot.GetBool("GrabPlayer"));
         Host.Click("UpgradeCancelButton");
         Assert.Equal(Singleton<WorldRoot>.Instance.transform, player().transform.parent);
         Assert.False(robot.GetBool("GrabPlayer"));
@@ -166,6 +172,27 @@ public class UpgradeAndSpeechTests : GameTest
         string nextVictory = playCounts().Keys.Single(name => name.StartsWith("GenericVictory") && name != victory);
         Assert.Equal(Sentences[nextVictory].Append("Floor spikes! Watch your step."), said);
         AssertNoExceptions();
+    }
+
+    // On a machine whose locale writes decimals with a comma, the speech data's delays are read as written.
+    [Fact]
+    public void S1_SpeechOnACommaDecimalMachine()
+    {
+        CultureInfo culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+        try
+        {
+            Host.Start(SaveFolder);
+            var said = new List<string>();
+            Singleton<GlobalEventManager>.Instance.AddEventListener("SpeechSentenceStarted", () => said.Add(Host.Find("Subtitles").GetComponent<Text>().text));
+            Host.Click("StoryButton");
+            Host.Seconds(6f);
+            Assert.Equal(2, said.Count);
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = culture;
+        }
     }
 
     [Fact]

@@ -100,6 +100,20 @@ namespace UnityEngine
     {
         public bool enabled = true;
         public Material sharedMaterial;
+        private Material _material;
+
+        // The renderer's own copy of its shared material, made when first asked for.
+        public Material material
+        {
+            get
+            {
+                if (sharedMaterial != _material)
+                {
+                    _material = sharedMaterial = Instantiate(sharedMaterial);
+                }
+                return _material;
+            }
+        }
     }
 
     public class SpriteRenderer : Renderer

@@ -1252,7 +1252,7 @@ public class FirstPersonMover : Character
 			_equippedWeapons.Remove (weaponType);
 		}
 		Transform weaponTransform = weaponType == WeaponType.Sword ? _characterModel.SwordTransform : _characterModel.BowTransform;
-		WeaponModel weaponModel = weaponTransform.GetComponent<WeaponModel> ();
+		WeaponModel weaponModel = weaponTransform != null ? weaponTransform.GetComponent<WeaponModel> () : null;
 		if (weaponModel != null)
 		{
 			weaponModel.DropWeapon ();

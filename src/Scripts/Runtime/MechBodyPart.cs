@@ -223,14 +223,18 @@ public class MechBodyPart : MonoBehaviour
             else
             {
                 // if any other group has a parent connection, it means we were cut off from our parent completely. so we need to split ourselves from our parent.
+                bool cutOffFromParent = false;
                 for (int j = 0; j < bodyPartVoxelGroupsCut.Count; j++)
                 {
                     if (bodyPartVoxelGroupsCut[j] != currentGroup && bodyPartVoxelGroupsCut[j].HasParentConnection)
                     {
                         CreateFreeChunkFromGroup(currentGroup, newlyDisconnectedBodyParts, impactDirection);
+                        cutOffFromParent = true;
                         break;
                     }
                 }
+
+                if (cutOffFromParent) continue;
 
                 // scenario where we get completely destroyed (no child, no parent): sandwiching us
                 // in between two small cuts. if another group has no children and no parents, and somewhere below
@@ -255,6 +259,7 @@ public class MechBodyPart : MonoBehaviour
                     if (bodyPartVoxelGroupsCut[j] != currentGroup && bodyPartVoxelGroupsCut[j].ChildPartsInGroup.Count > 0 && currentGroup.Positions.Count < bodyPartVoxelGroupsCut[j].Positions.Count)
                     {
                         CreateFreeChunkFromGroup(currentGroup, newlyDisconnectedBodyParts, impactDirection);
+                        break;
                     }
                 }
             }
@@ -343,7 +348,7 @@ public class MechBodyPart : MonoBehaviour
             childPartsToDetach[i].addChildrenRecursivelyToList(childrenOfDetachedParts);
         }
 
-        for (int i = 0; i < transform.parent.childCount; i++)
+        for (int i = transform.parent.childCount - 1; i >= 0; i--)
         {
             Transform child = transform.parent.GetChild(i);
 

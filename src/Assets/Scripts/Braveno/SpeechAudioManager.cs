@@ -2,6 +2,7 @@ using UnityEngine;
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine.Audio;
 using Random = UnityEngine.Random;
 
@@ -517,7 +518,7 @@ public class SpeechAudioManager : Singleton<SpeechAudioManager>
                     sentence.SpeakerName = (SpeakerNames)Enum.Parse(typeof(SpeakerNames), cells[1].Trim());
                     sentence.SpeechText = cells[2].Trim();
 
-                    float.TryParse(cells[3].Trim(), out sentence.DelayBeforeNext);
+                    float.TryParse(cells[3].Trim(), NumberStyles.Float, CultureInfo.InvariantCulture, out sentence.DelayBeforeNext);
 
                     currentSequence.Sentences.Add(sentence);
                 }

@@ -16,6 +16,7 @@ public class FloorSpikePlane : MonoBehaviour
     private bool _isWaveActive;
     private int _rowIndex;
     private float _rowIndexIncreasePerSecond;
+    private float _rowIndexProgress;
     private List<List<Vector3>> _spikePositions;
 
     void Start()
@@ -87,7 +88,9 @@ public class FloorSpikePlane : MonoBehaviour
             }
         }
 
-        int rowIndexIncrease = Mathf.RoundToInt(_rowIndexIncreasePerSecond * Time.deltaTime);
+        _rowIndexProgress += _rowIndexIncreasePerSecond * Time.deltaTime;
+        int rowIndexIncrease = Mathf.FloorToInt(_rowIndexProgress);
+        _rowIndexProgress -= rowIndexIncrease;
 
         for (int i = 0; i < rowIndexIncrease; i++)
         {

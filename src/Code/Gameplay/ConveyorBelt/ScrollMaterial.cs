@@ -16,6 +16,6 @@ public class ScrollMaterial : MonoBehaviour
     private void Update()
     {
         _offset += ScrollSpeed * (_speedMultiplier * Time.deltaTime);
-        GetComponent<Renderer>().sharedMaterial.mainTextureOffset = _offset;
+        GetComponent<Renderer>().material.mainTextureOffset = _offset;
     }
 }

@@ -70,6 +70,11 @@ public class AudienceSectionAnimated : MonoBehaviour
             }
         }
 
+        if (availableMembers.Count == 0)
+        {
+            availableMembers.AddRange(AudienceMembers);
+        }
+
         Transform result = availableMembers[Random.Range(0, availableMembers.Count)];
         int index = AudienceMembers.IndexOf(result);
         _animatedIndexes.Add(index);

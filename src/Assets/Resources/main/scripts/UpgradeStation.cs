@@ -281,12 +281,12 @@ public class UpgradeStation : MonoBehaviour
             Singleton<DelegateScheduler>.Instance.Schedule(showBowTutorial, 1f);
             Singleton<SettingsManager>.Instance.MarkTutorialOverlayBowSeen();
         }
-        else if (_showJetPackTutorialOnClose)
+        if (_showJetPackTutorialOnClose)
         {
             Singleton<DelegateScheduler>.Instance.Schedule(showJetPackTutorial, 1f);
             Singleton<SettingsManager>.Instance.MarkTutorialOverlayJetpackSeen();
         }
-        else if (_showKickTutorialOnClose)
+        if (_showKickTutorialOnClose)
         {
             Singleton<DelegateScheduler>.Instance.Schedule(showKickTutorial, 1f);
             Singleton<SettingsManager>.Instance.MarkTutorialOverlayKickSeen();

@@ -40,9 +40,10 @@ public class TwitchBetWinUI : MonoBehaviour
     }
 
     public float GetTotalTimeEstimate(int numBets) {
-        float waitTimeBetweenWinDisplays = Mathf.Min(MaxWaitTimeBetweenWinDisplays, MaxTimeToShowBetWins/numBets);
+        int numBetWinsToShow = Mathf.Min(numBets, MaxBetWinsToShow);
+        float waitTimeBetweenWinDisplays = Mathf.Min(MaxWaitTimeBetweenWinDisplays, MaxTimeToShowBetWins/numBetWinsToShow);
         return WaitTimeBeforeDistributingPrizePool + WaitTimeAfterDistributingPrizePool 
-            + waitTimeBetweenWinDisplays;
+            + waitTimeBetweenWinDisplays*numBetWinsToShow;
     }
 
     private IEnumerator ShowWinners(List<TwitchBet> winAmounts) {

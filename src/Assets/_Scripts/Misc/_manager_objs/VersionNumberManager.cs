@@ -77,7 +77,7 @@ public class VersionNumberManager : Singleton<VersionNumberManager>
 			return;
 		}
 		
-		string[] localVersions = _versionString.Split(".".ToCharArray());
+		string[] localVersions = GetVersionString().Split(".".ToCharArray());
 		string[] remoteVersions = _remoteVersionString.Split(".".ToCharArray());
 		
 		// Need at least a major version number ( #.# )
