@@ -636,7 +636,7 @@ public class MechBodyPart : MonoBehaviour
                         State = VoxelState.Active
                     };
 
-                    Vector3 voxelWorldPosition = transform.TransformPoint(totalMovement);
+                    Vector3 voxelWorldPosition = currentFrame.transform.TransformPoint(totalMovement);
                     Vector3 directionFromVolumeCenter = (voxelWorldPosition - volumeWorldCenter).normalized;
                     Vector3 outputDirection = directionFromVolumeCenter + impactDirection;
 

@@ -70,6 +70,8 @@ public class AIBowmanController:AIController
 		_aimOffset.y = AimHeightRange.GetRandomValue();
 		_estimatedPlayerVelocity = Vector3.zero;
 		_lastAimTime = Time.time;
+		Transform playerTransform = Singleton<CharacterTracker>.Instance.GetPlayerTransform();
+		_lastPlayerPosition = playerTransform != null ? playerTransform.position : Vector3.zero;
 		_randomAimErrorAppliedToThisAim = new Vector3(Random.Range(-RandomAimError.x, RandomAimError.x), Random.Range(-RandomAimError.y, RandomAimError.y), Random.Range(-RandomAimError.z, RandomAimError.z));
 
 		scheduleNextStrafe();

@@ -48,6 +48,8 @@ public class AIMortarWalkerController:AIController
 		_aimOffset = Vector3.zero;
 		_estimatedPlayerVelocity = Vector3.zero;
 		_lastAimTime = Time.time;
+		Transform playerTransform = Singleton<CharacterTracker>.Instance.GetPlayerTransform();
+		_lastPlayerPosition = playerTransform != null ? playerTransform.position : Vector3.zero;
 		_randomAimErrorAppliedToThisAim = new Vector3(Random.Range(-RandomAimError.x, RandomAimError.x), Random.Range(-RandomAimError.y, RandomAimError.y), Random.Range(-RandomAimError.z, RandomAimError.z));
 
 		scheduleNextStrafe();

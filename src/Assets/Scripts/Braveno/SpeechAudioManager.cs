@@ -161,7 +161,7 @@ public class SpeechAudioManager : Singleton<SpeechAudioManager>
 
     public float GetTimeRemainingOfCurrentSentence()
     {
-        if (_currentAudioSource != null)
+        if (_currentAudioSource != null && _currentAudioSource.isPlaying)
         {
             return _currentAudioSource.clip.length - _currentAudioSource.time;
         }
@@ -215,7 +215,7 @@ public class SpeechAudioManager : Singleton<SpeechAudioManager>
                         }
                     }
                     Singleton<GlobalEventManager>.Instance.Dispatch("SpeechSequenceFinished");
-                    if (_queuedSequenceNames.Count > 0)
+                    while (_currentSequence == null && _queuedSequenceNames.Count > 0)
                     {
                         PlaySequence(_queuedSequenceNames[0]);
                         _queuedSequenceNames.RemoveAt(0);

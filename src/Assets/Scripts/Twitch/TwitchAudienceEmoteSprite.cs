@@ -30,7 +30,7 @@ public class TwitchAudienceEmoteSprite : MonoBehaviour
         transform.position += Speed*Time.deltaTime;
 
         if (Time.time < _startScaleTime + TimeToScaleUp) {
-            transform.localScale = Vector3.one*(StartScale + (Time.time - _startScaleTime)
+            transform.localScale = Vector3.one*(StartScale + (Time.time - _startScaleTime)/TimeToScaleUp
                                    *(TargetScale - StartScale));
         }
         else {
