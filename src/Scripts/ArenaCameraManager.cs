@@ -39,14 +39,14 @@ public class ArenaCameraManager : Singleton<ArenaCameraManager>
 
     private void Start()
     {
-        Singleton<GlobalEventManager>.Instance.AddEventListener("ArenaLiftArrived", onArenaLiftArrived);
-        Singleton<GlobalEventManager>.Instance.AddEventListener("GameRestarted", onGameRestarted);
+        Singleton<GlobalEventManager>.Instance.AddEventListener(GlobalEvents.ArenaLiftArrived, onArenaLiftArrived);
+        Singleton<GlobalEventManager>.Instance.AddEventListener(GlobalEvents.GameRestarted, onGameRestarted);
     }
 
     private void OnDestroy()
     {
-        Singleton<GlobalEventManager>.Instance.RemoveEventListener("ArenaLiftArrived", onArenaLiftArrived);
-        Singleton<GlobalEventManager>.Instance.RemoveEventListener("GameRestarted", onGameRestarted);
+        Singleton<GlobalEventManager>.Instance.RemoveEventListener(GlobalEvents.ArenaLiftArrived, onArenaLiftArrived);
+        Singleton<GlobalEventManager>.Instance.RemoveEventListener(GlobalEvents.GameRestarted, onGameRestarted);
     }
 
     private void OnPostStart()

@@ -37,14 +37,14 @@ public class CharacterTracker : Singleton<CharacterTracker>
         {
             _enemiesSpawned++;
         }
-        Singleton<GlobalEventManager>.Instance.Dispatch("CharacterAdded", character);
+        Singleton<GlobalEventManager>.Instance.Dispatch(GlobalEvents.CharacterAdded, character);
     }
 
     public void OnCharacterDied(Character character, Character killer)
     {
         _livingCharacters.Remove(character);
         _deadCharacters.Add(character);
-        Singleton<GlobalEventManager>.Instance.Dispatch("CharacterKilled", character);
+        Singleton<GlobalEventManager>.Instance.Dispatch(GlobalEvents.CharacterKilled, character);
     }
 
     public void ResetEnemySpawnedCount()

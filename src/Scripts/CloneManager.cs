@@ -33,7 +33,7 @@ public class CloneManager : Singleton<CloneManager>
         {
             Singleton<SpeechAudioManager>.Instance.PlaySequence("PlayerCreatedClone", true, 2f);
         }
-        Singleton<GlobalEventManager>.Instance.Dispatch("CloneCreated"); 
+        Singleton<GlobalEventManager>.Instance.Dispatch(GlobalEvents.CloneCreated); 
     }
 
     public void OnPlayerKilledClone()
@@ -45,7 +45,7 @@ public class CloneManager : Singleton<CloneManager>
             Singleton<SpeechAudioManager>.Instance.PlaySequence("PlayerKilledClone", true, 1f);
         }
         CloneArea.onPlayerKilledClone();
-        Singleton<GlobalEventManager>.Instance.Dispatch("CloneDestroyed");
+        Singleton<GlobalEventManager>.Instance.Dispatch(GlobalEvents.CloneDestroyed);
     }
 
     public void ActivateNextCloneAfterWait(float delay)

@@ -18,16 +18,16 @@ public class CloneUI : MonoBehaviour
     private void OnPostStart()
     {
         recreateCloneIcons();
-        Singleton<GlobalEventManager>.Instance.AddEventListener("CloneCreated", recreateCloneIcons);
-        Singleton<GlobalEventManager>.Instance.AddEventListener("CloneDestroyed", recreateCloneIcons);
-        Singleton<GlobalEventManager>.Instance.AddEventListener("PlayerKilled", recreateCloneIcons);
+        Singleton<GlobalEventManager>.Instance.AddEventListener(GlobalEvents.CloneCreated, recreateCloneIcons);
+        Singleton<GlobalEventManager>.Instance.AddEventListener(GlobalEvents.CloneDestroyed, recreateCloneIcons);
+        Singleton<GlobalEventManager>.Instance.AddEventListener(GlobalEvents.PlayerKilled, recreateCloneIcons);
     }
 
     private void OnDestroy()
     {
-        Singleton<GlobalEventManager>.Instance.RemoveEventListener("CloneCreated", recreateCloneIcons);
-        Singleton<GlobalEventManager>.Instance.RemoveEventListener("CloneDestroyed", recreateCloneIcons);
-        Singleton<GlobalEventManager>.Instance.RemoveEventListener("PlayerKilled", recreateCloneIcons);
+        Singleton<GlobalEventManager>.Instance.RemoveEventListener(GlobalEvents.CloneCreated, recreateCloneIcons);
+        Singleton<GlobalEventManager>.Instance.RemoveEventListener(GlobalEvents.CloneDestroyed, recreateCloneIcons);
+        Singleton<GlobalEventManager>.Instance.RemoveEventListener(GlobalEvents.PlayerKilled, recreateCloneIcons);
     }
 
     private void recreateCloneIcons()

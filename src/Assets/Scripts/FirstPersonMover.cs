@@ -80,7 +80,7 @@ public class FirstPersonMover : Character
 	{
 		base.Awake ();
 
-		_characterModel = Instantiate (CharacterModelPrefab) as CharacterModel;
+		_characterModel = Instantiate (CharacterModelPrefab);
 		_characterModel.transform.SetParent (transform, false);
 		_characterModel.transform.localPosition = Vector3.zero;
 		_characterModel.transform.localEulerAngles = Vector3.zero;
@@ -98,7 +98,7 @@ public class FirstPersonMover : Character
 
 		if (_characterModel.FloorCollider != null)
 		{
-			FloorTriggerProbe floorTriggerProbe = Instantiate (Singleton<EnemyFactory>.Instance.FloorTriggerProbePrefab) as FloorTriggerProbe;
+			FloorTriggerProbe floorTriggerProbe = Instantiate (Singleton<EnemyFactory>.Instance.FloorTriggerProbePrefab);
 			floorTriggerProbe.transform.SetParent (_characterModel.FloorCollider.parent, true);
 			floorTriggerProbe.Initialize (this, _characterModel.FloorCollider.GetComponent<Collider>());
 		}
@@ -129,7 +129,7 @@ public class FirstPersonMover : Character
 		}
 
 
-		Singleton<GlobalEventManager>.Instance.AddEventListener<UpgradeDescription> ("UpgradeCompleted", onUpgradeCompleted);
+		Singleton<GlobalEventManager>.Instance.AddEventListener<UpgradeDescription> (GlobalEvents.UpgradeCompleted, onUpgradeCompleted);
 
 		_characterModel.UpperAnimator.SetFloat ("AttackSpeed", AttackSpeed);
 
@@ -138,7 +138,7 @@ public class FirstPersonMover : Character
 
 	protected override void OnDestroy()
 	{
-		Singleton<GlobalEventManager>.Instance.RemoveEventListener<UpgradeDescription> ("UpgradeCompleted", onUpgradeCompleted);
+		Singleton<GlobalEventManager>.Instance.RemoveEventListener<UpgradeDescription> (GlobalEvents.UpgradeCompleted, onUpgradeCompleted);
 
 		base.OnDestroy ();
 	}
@@ -346,7 +346,7 @@ public class FirstPersonMover : Character
 				}
 				else if (IsPlayer)
 				{
-					Singleton<GlobalEventManager>.Instance.Dispatch<float> ("InsufficientEnergyAttempt", jetpackUpgrade.MinEnergyToActivate);
+					Singleton<GlobalEventManager>.Instance.Dispatch<float> (GlobalEvents.InsufficientEnergyAttempt, jetpackUpgrade.MinEnergyToActivate);
 				}
 			}
 		}
@@ -580,7 +580,7 @@ public class FirstPersonMover : Character
 						{
 							if (IsPlayer && _attackKeyDown)
 							{
-								Singleton<GlobalEventManager>.Instance.Dispatch<float> ("InsufficientEnergyAttempt", Singleton<ProjectileManager>.Instance.ArrowEnergyCost);
+								Singleton<GlobalEventManager>.Instance.Dispatch<float> (GlobalEvents.InsufficientEnergyAttempt, Singleton<ProjectileManager>.Instance.ArrowEnergyCost);
 							}
 						}
 						else
@@ -1025,11 +1025,11 @@ public class FirstPersonMover : Character
 		{
 			if (engaged)
 			{
-				Singleton<GlobalEventManager>.Instance.Dispatch ("PlayerJetpackEngaged");
+				Singleton<GlobalEventManager>.Instance.Dispatch (GlobalEvents.PlayerJetpackEngaged);
 			}
 			else
 			{
-				Singleton<GlobalEventManager>.Instance.Dispatch ("PlayerJetpackDisengaged");
+				Singleton<GlobalEventManager>.Instance.Dispatch (GlobalEvents.PlayerJetpackDisengaged);
 			}
 		}
 	}
@@ -1580,7 +1580,7 @@ public class FirstPersonMover : Character
 
 		if (IsPlayer)
 		{
-			Singleton<GlobalEventManager>.Instance.Dispatch ("PlayerWeaponChanged");
+			Singleton<GlobalEventManager>.Instance.Dispatch (GlobalEvents.PlayerWeaponChanged);
 		}
 	}
 

@@ -19,7 +19,7 @@ public class PlaySoundOnHitGround : MonoBehaviour
 
     void OnCollisionEnter(Collision collision)
     {
-        if (collision.gameObject.tag == "Environment")
+        if (collision.gameObject.tag == Tags.Environment)
         {
             if (_hasCollided)
             {

@@ -97,7 +97,7 @@ public class SpeechAudioManager : Singleton<SpeechAudioManager>
         {
             _currentAudioSource.Stop();
             _currentAudioSource = null;
-            Singleton<GlobalEventManager>.Instance.Dispatch("SpeechSentenceCancelled");
+            Singleton<GlobalEventManager>.Instance.Dispatch(GlobalEvents.SpeechSentenceCancelled);
         }
 
         _currentSequence = null;
@@ -214,7 +214,7 @@ public class SpeechAudioManager : Singleton<SpeechAudioManager>
                             commentatorAnimator.SetLookAtPlayerEnabled(true);
                         }
                     }
-                    Singleton<GlobalEventManager>.Instance.Dispatch("SpeechSequenceFinished");
+                    Singleton<GlobalEventManager>.Instance.Dispatch(GlobalEvents.SpeechSequenceFinished);
                     while (_currentSequence == null && _queuedSequenceNames.Count > 0)
                     {
                         PlaySequence(_queuedSequenceNames[0]);
@@ -256,12 +256,12 @@ public class SpeechAudioManager : Singleton<SpeechAudioManager>
 
                         _timeToWaitBeforeNext = sentence.DelayBeforeNext;
 
-                        Singleton<GlobalEventManager>.Instance.Dispatch("SpeechSentenceStarted");
+                        Singleton<GlobalEventManager>.Instance.Dispatch(GlobalEvents.SpeechSentenceStarted);
                         _currentSentenceIndex++;
 
                         if (_currentSentenceIndex == _currentSequence.Sentences.Count)
                         {
-                            Singleton<GlobalEventManager>.Instance.Dispatch("LastSpeechSentenceInSequenceStarted");
+                            Singleton<GlobalEventManager>.Instance.Dispatch(GlobalEvents.LastSpeechSentenceInSequenceStarted);
                         }
                     }
                 }

@@ -8,17 +8,17 @@ public class SubtitleTextField : MonoBehaviour
 	// Use this for initialization
 	void Start ()
 	{
-	    Singleton<GlobalEventManager>.Instance.AddEventListener("SpeechSentenceStarted", onSpeechSentenceStarted);
-        Singleton<GlobalEventManager>.Instance.AddEventListener("SpeechSequenceFinished", onSpeechSequenceFinishedOrCancelled);
-        Singleton<GlobalEventManager>.Instance.AddEventListener("SpeechSentenceCancelled", onSpeechSequenceFinishedOrCancelled);
+	    Singleton<GlobalEventManager>.Instance.AddEventListener(GlobalEvents.SpeechSentenceStarted, onSpeechSentenceStarted);
+        Singleton<GlobalEventManager>.Instance.AddEventListener(GlobalEvents.SpeechSequenceFinished, onSpeechSequenceFinishedOrCancelled);
+        Singleton<GlobalEventManager>.Instance.AddEventListener(GlobalEvents.SpeechSentenceCancelled, onSpeechSequenceFinishedOrCancelled);
         TextField.text = string.Empty;
 	}
 
     void OnDestroy()
     {
-        Singleton<GlobalEventManager>.Instance.RemoveEventListener("SpeechSentenceStarted", onSpeechSentenceStarted);
-        Singleton<GlobalEventManager>.Instance.RemoveEventListener("SpeechSequenceFinished", onSpeechSequenceFinishedOrCancelled);
-        Singleton<GlobalEventManager>.Instance.RemoveEventListener("SpeechSentenceCancelled", onSpeechSequenceFinishedOrCancelled);
+        Singleton<GlobalEventManager>.Instance.RemoveEventListener(GlobalEvents.SpeechSentenceStarted, onSpeechSentenceStarted);
+        Singleton<GlobalEventManager>.Instance.RemoveEventListener(GlobalEvents.SpeechSequenceFinished, onSpeechSequenceFinishedOrCancelled);
+        Singleton<GlobalEventManager>.Instance.RemoveEventListener(GlobalEvents.SpeechSentenceCancelled, onSpeechSequenceFinishedOrCancelled);
     }
 
     void onSpeechSequenceFinishedOrCancelled()

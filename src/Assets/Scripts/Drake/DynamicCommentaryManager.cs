@@ -6,14 +6,14 @@ public class DynamicCommentaryManager : Singleton<DynamicCommentaryManager>
 
     void Start()
     {
-        Singleton<GlobalEventManager>.Instance.AddEventListener("EnvironmentBladeFailedToCut", onEnvironmentFailedToCut);
-        Singleton<GlobalEventManager>.Instance.AddEventListener("LevelSpawned", onLevelSpawned);
+        Singleton<GlobalEventManager>.Instance.AddEventListener(GlobalEvents.EnvironmentBladeFailedToCut, onEnvironmentFailedToCut);
+        Singleton<GlobalEventManager>.Instance.AddEventListener(GlobalEvents.LevelSpawned, onLevelSpawned);
     }
 
     void OnDestroy()
     {
-        Singleton<GlobalEventManager>.Instance.RemoveEventListener("EnvironmentBladeFailedToCut", onEnvironmentFailedToCut);
-        Singleton<GlobalEventManager>.Instance.RemoveEventListener("LevelSpawned", onLevelSpawned);
+        Singleton<GlobalEventManager>.Instance.RemoveEventListener(GlobalEvents.EnvironmentBladeFailedToCut, onEnvironmentFailedToCut);
+        Singleton<GlobalEventManager>.Instance.RemoveEventListener(GlobalEvents.LevelSpawned, onLevelSpawned);
     }
 
     private void onLevelSpawned()

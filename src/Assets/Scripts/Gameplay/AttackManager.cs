@@ -12,13 +12,13 @@ public class AttackManager : Singleton<AttackManager>
 
 	public void CreateSwordBlockVFX(Vector3 position)
 	{
-		Transform swordVFX = (Transform)Instantiate(SwordBlockVFXPrefab);
+		Transform swordVFX = Instantiate(SwordBlockVFXPrefab);
 		swordVFX.position = position;
 	}
 	
 	public void CreateSwordHitVFX(Vector3 position)
 	{
-		Transform swordVFX = (Transform)Instantiate(SwordHitVFXPrefab);
+		Transform swordVFX = Instantiate(SwordHitVFXPrefab);
 		swordVFX.position = position;
 	}
 

@@ -201,7 +201,7 @@ public class GarbageManager : Singleton<GarbageManager>
 			}
 		}
 
-		Singleton<GlobalEventManager>.Instance.Dispatch("AllGarbageDestroyed");
+		Singleton<GlobalEventManager>.Instance.Dispatch(GlobalEvents.AllGarbageDestroyed);
 	}
 	
 	public void MoveUnclaimedGarbageToGarbageRoom()

@@ -26,12 +26,12 @@ public class GarbageSorter : MonoBehaviour
 	
 	void Start()
 	{
-		Singleton<GlobalEventManager>.Instance.AddEventListener("AllGarbageDestroyed", onAllGarbageDestroyed);
+		Singleton<GlobalEventManager>.Instance.AddEventListener(GlobalEvents.AllGarbageDestroyed, onAllGarbageDestroyed);
 	}
 	
 	void OnDestroy()
 	{
-		Singleton<GlobalEventManager>.Instance.RemoveEventListener("AllGarbageDestroyed", onAllGarbageDestroyed);
+		Singleton<GlobalEventManager>.Instance.RemoveEventListener(GlobalEvents.AllGarbageDestroyed, onAllGarbageDestroyed);
 	}
 	
 	void onAllGarbageDestroyed()

@@ -23,7 +23,7 @@ public class EnergySource : MonoBehaviour
 
         _maxEnergy = value;
 
-        Singleton<GlobalEventManager>.Instance.Dispatch("MaxEnergyChanged");
+        Singleton<GlobalEventManager>.Instance.Dispatch(GlobalEvents.MaxEnergyChanged);
     }
 
     public void SetFillRateMultiplier(float value)

@@ -2,13 +2,13 @@ using UnityEngine;
 
 public class CrosshairsUI : MonoBehaviour {
 	void Start() {
-		Singleton<GlobalEventManager>.Instance.AddEventListener( "PlayerWeaponChanged", refreshVisibility );
+		Singleton<GlobalEventManager>.Instance.AddEventListener( GlobalEvents.PlayerWeaponChanged, refreshVisibility );
 
 		refreshVisibility();
 	}
 
 	void OnDestroy() {
-		Singleton<GlobalEventManager>.Instance.RemoveEventListener( "PlayerWeaponChanged", refreshVisibility );
+		Singleton<GlobalEventManager>.Instance.RemoveEventListener( GlobalEvents.PlayerWeaponChanged, refreshVisibility );
 	}
 
 	void refreshVisibility() {

@@ -19,7 +19,7 @@ public class EscMenu : MonoBehaviour {
 	}
 
 	public void OnExitGameClicked() {
-		Singleton<GlobalEventManager>.Instance.Dispatch( "ExitGame" );
+		Singleton<GlobalEventManager>.Instance.Dispatch( GlobalEvents.ExitGame );
 		Singleton<AnalyticsManager>.Instance.OnExitGame();
 		Application.Quit();
 	}

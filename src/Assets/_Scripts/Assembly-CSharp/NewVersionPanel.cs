@@ -14,7 +14,7 @@ public class NewVersionPanel : MonoBehaviour {
 	}
 
 	public void ShowIfNewerVersion() {
-		Singleton<GlobalEventManager>.Instance.AddEventListenerOnce( "RemoteVersionLoaded", onRemoteVersionLoaded );
+		Singleton<GlobalEventManager>.Instance.AddEventListenerOnce( GlobalEvents.RemoteVersionLoaded, onRemoteVersionLoaded );
 		Singleton<VersionNumberManager>.Instance.LoadRemoteVersion();
 	}
 

@@ -43,7 +43,7 @@ public class TitleScreenUI : MonoBehaviour {
 	}
 
 	public void OnExitButtonClicked() {
-		Singleton<GlobalEventManager>.Instance.Dispatch( "ExitGame" );
+		Singleton<GlobalEventManager>.Instance.Dispatch( GlobalEvents.ExitGame );
 		Singleton<AnalyticsManager>.Instance.OnExitGame();
 		Application.Quit();
 	}

@@ -5,17 +5,17 @@ public class UpgradeAvailableText : MonoBehaviour {
 	public Text Label;
 
 	void Start() {
-		Singleton<GlobalEventManager>.Instance.AddEventListener( "AvailableSkillPointsChanged", RefreshDisplay );
-		Singleton<GlobalEventManager>.Instance.AddEventListener( "ArenaLiftStartedUp", Hide );
-		Singleton<GlobalEventManager>.Instance.AddEventListener( "ArenaLiftArrived", RefreshDisplay );
+		Singleton<GlobalEventManager>.Instance.AddEventListener( GlobalEvents.AvailableSkillPointsChanged, RefreshDisplay );
+		Singleton<GlobalEventManager>.Instance.AddEventListener( GlobalEvents.ArenaLiftStartedUp, Hide );
+		Singleton<GlobalEventManager>.Instance.AddEventListener( GlobalEvents.ArenaLiftArrived, RefreshDisplay );
 
 		RefreshDisplay();
 	}
 
 	void OnDestroy() {
-		Singleton<GlobalEventManager>.Instance.RemoveEventListener( "AvailableSkillPointsChanged", RefreshDisplay );
-		Singleton<GlobalEventManager>.Instance.RemoveEventListener( "ArenaLiftStartedUp", Hide );
-		Singleton<GlobalEventManager>.Instance.RemoveEventListener( "ArenaLiftArrived", RefreshDisplay );
+		Singleton<GlobalEventManager>.Instance.RemoveEventListener( GlobalEvents.AvailableSkillPointsChanged, RefreshDisplay );
+		Singleton<GlobalEventManager>.Instance.RemoveEventListener( GlobalEvents.ArenaLiftStartedUp, Hide );
+		Singleton<GlobalEventManager>.Instance.RemoveEventListener( GlobalEvents.ArenaLiftArrived, RefreshDisplay );
 	}
 
 	public void Show() {

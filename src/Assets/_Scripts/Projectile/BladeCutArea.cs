@@ -187,7 +187,7 @@ public class BladeCutArea : MonoBehaviour
 						Character character = bodyPart.GetOwner();
 						if (character != null && character.IsAlive())
 						{
-							Singleton<GlobalEventManager>.Instance.Dispatch("EnvironmentBladeFailedToCut");
+							Singleton<GlobalEventManager>.Instance.Dispatch(GlobalEvents.EnvironmentBladeFailedToCut);
 						}
 						return;
 					}

@@ -21,12 +21,12 @@ public class CloneArea : MonoBehaviour
 
     void Start()
     {
-        Singleton<GlobalEventManager>.Instance.AddEventListener("GameRestarted", onNewGameStarted);
+        Singleton<GlobalEventManager>.Instance.AddEventListener(GlobalEvents.GameRestarted, onNewGameStarted);
     }
 
     private void OnDestroy()
     {
-        Singleton<GlobalEventManager>.Instance.RemoveEventListener("GameRestarted", onNewGameStarted);
+        Singleton<GlobalEventManager>.Instance.RemoveEventListener(GlobalEvents.GameRestarted, onNewGameStarted);
     }
 
     private void onNewGameStarted()

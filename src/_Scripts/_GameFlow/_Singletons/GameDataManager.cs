@@ -170,7 +170,7 @@ public class GameDataManager : Singleton<GameDataManager> {
 	public void SetAvailableSkillPoints(int value) {
 		getCurrentGameData().AvailableSkillPoints = value;
 		setDirty();
-		Singleton<GlobalEventManager>.Instance.Dispatch("AvailableSkillPointsChanged");
+		Singleton<GlobalEventManager>.Instance.Dispatch(GlobalEvents.AvailableSkillPointsChanged);
 	}
 
 	public int GetAvailableSkillPoints() {
@@ -189,7 +189,7 @@ public class GameDataManager : Singleton<GameDataManager> {
     public void SetHumanFacts(HumanFactSet humanFacts) {
         getCurrentGameData().HumanFacts = humanFacts;
         setDirty();
-        Singleton<GlobalEventManager>.Instance.Dispatch("HumanFactsGenerated");
+        Singleton<GlobalEventManager>.Instance.Dispatch(GlobalEvents.HumanFactsGenerated);
     }
 
     public HumanFactSet GetHumanFacts() {

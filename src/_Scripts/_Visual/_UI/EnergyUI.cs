@@ -26,22 +26,22 @@ public class EnergyUI : MonoBehaviour {
 		if (player != null) {
 			setupUI();
 		}
-		Singleton<GlobalEventManager>.Instance.AddEventListener<Character>("CharacterAdded", onCharacterAdded);
-		Singleton<GlobalEventManager>.Instance.AddEventListener<float>("InsufficientEnergyAttempt", onInsufficientEnergyAttempt);
-		Singleton<GlobalEventManager>.Instance.AddEventListener("MaxEnergyChanged", onMaxEnergyChanged);
-		Singleton<GlobalEventManager>.Instance.AddEventListener("PlayerWeaponChanged", refreshSize);
-		Singleton<GlobalEventManager>.Instance.AddEventListener("PlayerJetpackEngaged", refreshSize);
-		Singleton<GlobalEventManager>.Instance.AddEventListener("PlayerJetpackDisengaged", refreshSize);
+		Singleton<GlobalEventManager>.Instance.AddEventListener<Character>(GlobalEvents.CharacterAdded, onCharacterAdded);
+		Singleton<GlobalEventManager>.Instance.AddEventListener<float>(GlobalEvents.InsufficientEnergyAttempt, onInsufficientEnergyAttempt);
+		Singleton<GlobalEventManager>.Instance.AddEventListener(GlobalEvents.MaxEnergyChanged, onMaxEnergyChanged);
+		Singleton<GlobalEventManager>.Instance.AddEventListener(GlobalEvents.PlayerWeaponChanged, refreshSize);
+		Singleton<GlobalEventManager>.Instance.AddEventListener(GlobalEvents.PlayerJetpackEngaged, refreshSize);
+		Singleton<GlobalEventManager>.Instance.AddEventListener(GlobalEvents.PlayerJetpackDisengaged, refreshSize);
 		InsufficientEnergyText.gameObject.SetActive(false);
 	}
 
 	private void OnDestroy() {
-		Singleton<GlobalEventManager>.Instance.RemoveEventListener<Character>("CharacterAdded", onCharacterAdded);
-		Singleton<GlobalEventManager>.Instance.RemoveEventListener<float>("InsufficientEnergyAttempt", onInsufficientEnergyAttempt);
-		Singleton<GlobalEventManager>.Instance.RemoveEventListener("MaxEnergyChanged", onMaxEnergyChanged);
-		Singleton<GlobalEventManager>.Instance.RemoveEventListener("PlayerWeaponChanged", refreshSize);
-		Singleton<GlobalEventManager>.Instance.RemoveEventListener("PlayerJetpackEngaged", refreshSize);
-		Singleton<GlobalEventManager>.Instance.RemoveEventListener("PlayerJetpackDisengaged", refreshSize);
+		Singleton<GlobalEventManager>.Instance.RemoveEventListener<Character>(GlobalEvents.CharacterAdded, onCharacterAdded);
+		Singleton<GlobalEventManager>.Instance.RemoveEventListener<float>(GlobalEvents.InsufficientEnergyAttempt, onInsufficientEnergyAttempt);
+		Singleton<GlobalEventManager>.Instance.RemoveEventListener(GlobalEvents.MaxEnergyChanged, onMaxEnergyChanged);
+		Singleton<GlobalEventManager>.Instance.RemoveEventListener(GlobalEvents.PlayerWeaponChanged, refreshSize);
+		Singleton<GlobalEventManager>.Instance.RemoveEventListener(GlobalEvents.PlayerJetpackEngaged, refreshSize);
+		Singleton<GlobalEventManager>.Instance.RemoveEventListener(GlobalEvents.PlayerJetpackDisengaged, refreshSize);
 	}
 
 	// --- Public --- //

@@ -41,7 +41,7 @@ public class TwitchCurrencyManager : Singleton<TwitchCurrencyManager>
             // block saving until data is first loaded
             _nextSaveTime = -1;
 
-            Singleton<GlobalEventManager>.Instance.AddEventListener("ExitGame", onExitGame);
+            Singleton<GlobalEventManager>.Instance.AddEventListener(GlobalEvents.ExitGame, onExitGame);
         }
     }
 

@@ -26,7 +26,7 @@ public class TwitchEnemySpawnManager : Singleton<TwitchEnemySpawnManager>
 
             _usersWhoSpawnedEnemiesThisRound = new Dictionary<string, bool>();
 
-            Singleton<GlobalEventManager>.Instance.AddEventListener("LevelSpawned", onLevelSpawned);
+            Singleton<GlobalEventManager>.Instance.AddEventListener(GlobalEvents.LevelSpawned, onLevelSpawned);
         }
     }
 

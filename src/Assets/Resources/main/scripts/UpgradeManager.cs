@@ -91,7 +91,7 @@ public class UpgradeManager : Singleton<UpgradeManager>
                 Singleton<UpgradeManager>.Instance.SetUpgradeButtonsDisabled(true);
                 Singleton<DelegateScheduler>.Instance.Schedule(hideUI, CloseUIDelay);
             }
-            Singleton<GlobalEventManager>.Instance.Dispatch("UpgradeCompleted", upgradeDescription);
+            Singleton<GlobalEventManager>.Instance.Dispatch(GlobalEvents.UpgradeCompleted, upgradeDescription);
 
             return true;
         }

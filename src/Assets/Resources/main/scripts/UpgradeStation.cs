@@ -41,16 +41,16 @@ public class UpgradeStation : MonoBehaviour
     //-----------------------------------------------------------------------------
     private void Start()
     {
-        Singleton<GlobalEventManager>.Instance.AddEventListener("AvailableSkillPointsChanged", refreshUpgradeRobot);
-        Singleton<GlobalEventManager>.Instance.AddEventListener("GameRestarted", onGameRestarted);
-        Singleton<GlobalEventManager>.Instance.AddEventListener<UpgradeDescription>("UpgradeCompleted", onUpgradeCompleted);
+        Singleton<GlobalEventManager>.Instance.AddEventListener(GlobalEvents.AvailableSkillPointsChanged, refreshUpgradeRobot);
+        Singleton<GlobalEventManager>.Instance.AddEventListener(GlobalEvents.GameRestarted, onGameRestarted);
+        Singleton<GlobalEventManager>.Instance.AddEventListener<UpgradeDescription>(GlobalEvents.UpgradeCompleted, onUpgradeCompleted);
     }
 
     private void OnDestroy()
     {
-        Singleton<GlobalEventManager>.Instance.RemoveEventListener("AvailableSkillPointsChanged", refreshUpgradeRobot);
-        Singleton<GlobalEventManager>.Instance.RemoveEventListener("GameRestarted", onGameRestarted);
-        Singleton<GlobalEventManager>.Instance.RemoveEventListener<UpgradeDescription>("UpgradeCompleted", onUpgradeCompleted);
+        Singleton<GlobalEventManager>.Instance.RemoveEventListener(GlobalEvents.AvailableSkillPointsChanged, refreshUpgradeRobot);
+        Singleton<GlobalEventManager>.Instance.RemoveEventListener(GlobalEvents.GameRestarted, onGameRestarted);
+        Singleton<GlobalEventManager>.Instance.RemoveEventListener<UpgradeDescription>(GlobalEvents.UpgradeCompleted, onUpgradeCompleted);
     }
 
     //-----------------------------------------------------------------------------
@@ -146,7 +146,7 @@ public class UpgradeStation : MonoBehaviour
         float diff = Mathf.DeltaAngle(currentRotation, targetRotation);
         RobotSpine.RotateTo(new Vector3(0f, diff, 0f), FacePlayerHash, onRotationComplete);
 
-        Singleton<GlobalEventManager>.Instance.AddEventListenerOnce("UpgradeUIClosed", onUpgradeUIClosed);
+        Singleton<GlobalEventManager>.Instance.AddEventListenerOnce(GlobalEvents.UpgradeUIClosed, onUpgradeUIClosed);
     }
 
     private void onRotationComplete()

@@ -27,7 +27,7 @@ public class UpgradeUI : MonoBehaviour
     //-----------------------------------------------------------------------------
     private void Start()
     {
-        Singleton<GlobalEventManager>.Instance.AddEventListener("AvailableSkillPointsChanged", refreshSkillPointsLabel);
+        Singleton<GlobalEventManager>.Instance.AddEventListener(GlobalEvents.AvailableSkillPointsChanged, refreshSkillPointsLabel);
     }
 
     //-----------------------------------------------------------------------------
@@ -52,7 +52,7 @@ public class UpgradeUI : MonoBehaviour
 
         gameObject.SetActive(false);
         Singleton<GameUIRoot>.Instance.RefreshCursorEnabled();
-        Singleton<GlobalEventManager>.Instance.Dispatch("UpgradeUIClosed");
+        Singleton<GlobalEventManager>.Instance.Dispatch(GlobalEvents.UpgradeUIClosed);
     }
 
     public float GetScreenFractionVisible()
@@ -87,7 +87,7 @@ public class UpgradeUI : MonoBehaviour
 
                 if (req2Icon != null)
                 {
-                    RectTransform newLine = Instantiate(IconLinePrefab) as RectTransform;
+                    RectTransform newLine = Instantiate(IconLinePrefab);
                     newLine.SetParent(IconContainer, false);
                     newLine.SetAsFirstSibling();
 
@@ -136,7 +136,7 @@ public class UpgradeUI : MonoBehaviour
             float childAngle = parentAngle - (rotatedTotal * 0.5f) + (angleToUse * i);
 
             //connect to parent
-            RectTransform line = Instantiate(IconLinePrefab) as RectTransform;
+            RectTransform line = Instantiate(IconLinePrefab);
             line.SetParent(IconContainer, false);
             line.SetAsFirstSibling();
 
@@ -145,7 +145,7 @@ public class UpgradeUI : MonoBehaviour
             line.sizeDelta = new Vector2(UpgradeLevelRadius, line.sizeDelta.y);
 
             //add child icon
-            UpgradeUIIcon icon = Instantiate(IconPrefab) as UpgradeUIIcon;
+            UpgradeUIIcon icon = Instantiate(IconPrefab);
             icon.transform.SetParent(IconContainer, false);
 
             Vector2 childPosition = rootPosition + UpgradeLevelRadius * new Vector2(Mathf.Cos(childAngle), Mathf.Sin(childAngle));
@@ -183,7 +183,7 @@ public class UpgradeUI : MonoBehaviour
 
     public void CreateUpgradedVFX(Vector2 anchoredPosition)
     {
-        RectTransform effect = Instantiate(UpgradeVFX) as RectTransform;
+        RectTransform effect = Instantiate(UpgradeVFX);
         effect.SetParent(transform, false);
         effect.SetAsFirstSibling();
         effect.anchoredPosition = anchoredPosition;

@@ -41,12 +41,12 @@ public class UpgradeUIIcon : MonoBehaviour
     //-----------------------------------------------------------------------------
     private void Awake()
     {
-        Singleton<GlobalEventManager>.Instance.AddEventListener<UpgradeDescription>("UpgradeCompleted", onUpgradeCompleted);
+        Singleton<GlobalEventManager>.Instance.AddEventListener<UpgradeDescription>(GlobalEvents.UpgradeCompleted, onUpgradeCompleted);
     }
 
     private void OnDestroy()
     {
-        Singleton<GlobalEventManager>.Instance.RemoveEventListener<UpgradeDescription>("UpgradeCompleted", onUpgradeCompleted);
+        Singleton<GlobalEventManager>.Instance.RemoveEventListener<UpgradeDescription>(GlobalEvents.UpgradeCompleted, onUpgradeCompleted);
     }
 
     private void onUpgradeCompleted(UpgradeDescription upgradeCompleted)

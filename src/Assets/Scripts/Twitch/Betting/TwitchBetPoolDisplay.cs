@@ -24,7 +24,7 @@ public class TwitchBetPoolDisplay : MonoBehaviour
             _betDisplays = new Dictionary<string, TwitchBetAlternativeDisplay>();
             Singleton<GlobalEventManager>.Instance.AddEventListener(GlobalEvents.TwitchKillerBetPlaced, refreshBetDisplays);
             Singleton<GlobalEventManager>.Instance.AddEventListener(GlobalEvents.TwitchKillerBetSettled, clearDisplays);
-            Singleton<GlobalEventManager>.Instance.AddEventListener("GameRestarted", onGameRestarted);
+            Singleton<GlobalEventManager>.Instance.AddEventListener(GlobalEvents.GameRestarted, onGameRestarted);
         }
 
         refreshBetDisplays();

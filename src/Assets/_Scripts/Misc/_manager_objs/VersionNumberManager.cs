@@ -54,7 +54,7 @@ public class VersionNumberManager : Singleton<VersionNumberManager>
 			}
 		}
 		
-		Singleton<GlobalEventManager>.Instance.Dispatch("RemoteVersionLoaded");
+		Singleton<GlobalEventManager>.Instance.Dispatch(GlobalEvents.RemoteVersionLoaded);
 	}
 	
 	public bool HasNewerMajorVersion()
