@@ -4,7 +4,7 @@ using UnityEngine;
 
 public class iTween : MonoBehaviour
 {
-    private bool _scale;
+    private bool _isScale;
     private Vector3 _from;
     private Vector3 _to;
     private float _duration;
@@ -20,11 +20,11 @@ public class iTween : MonoBehaviour
         start(target, scale, time, true);
     }
 
-    private static void start(GameObject target, Vector3 to, float time, bool scale)
+    private static void start(GameObject target, Vector3 to, float time, bool isScale)
     {
         var tween = target.AddComponent<iTween>();
-        tween._scale = scale;
-        tween._from = scale ? target.transform.localScale : target.transform.position;
+        tween._isScale = isScale;
+        tween._from = isScale ? target.transform.localScale : target.transform.position;
         tween._to = to;
         tween._duration = time;
     }
@@ -34,7 +34,7 @@ public class iTween : MonoBehaviour
         _elapsed += Time.deltaTime;
         float t = _duration > 0f ? _elapsed / _duration : 1f;
         Vector3 value = Vector3.Lerp(_from, _to, t);
-        if (_scale)
+        if (_isScale)
         {
             transform.localScale = value;
         }

@@ -42,7 +42,7 @@ public class BodyPartConnection
         return false;
     }
 
-    public bool AreAllConnenctionPointsDestroyed(Frame currentFrame)
+    public bool AreAllConnectionPointsDestroyed(Frame currentFrame)
     {
         for(int index = 0; index < ConnectionArrayPositions.Count; index++)
         {

@@ -1356,8 +1356,8 @@ public class FirstPersonMover : Character
 				
 			Singleton<AudioManager>.Instance.PlayClipAtTransform (Singleton<AudioLibrary>.Instance.SwordBlocks, _characterModel.SwordTransform, 0f, false);
 			Vector3 vectorDirection = transform.position - opponent.transform.position;
-			float vetcorRotationY = WorldQueries.GetRotationYFromDirection (vectorDirection);
-			float rotationDiff = Mathf.DeltaAngle (opponent.transform.eulerAngles.y, vetcorRotationY);
+			float vectorRotationY = WorldQueries.GetRotationYFromDirection (vectorDirection);
+			float rotationDiff = Mathf.DeltaAngle (opponent.transform.eulerAngles.y, vectorRotationY);
 
 			UnbalanceOpponentUpgrade opponentUnbalancingUpgrade = opponent._upgradeCollection.GetUpgrade<UnbalanceOpponentUpgrade> (UpgradeType.UnbalanceOpponent);
 			if (!opponent.IsSwingingSword() && opponentUnbalancingUpgrade != null &&
@@ -1400,8 +1400,8 @@ public class FirstPersonMover : Character
 				else
 				{
 					Vector3 vectorDirection = opponent.transform.position - transform.position;
-					float vetcorRotationY = WorldQueries.GetRotationYFromDirection (vectorDirection);
-					float rotationDiff = Mathf.DeltaAngle (transform.eulerAngles.y, vetcorRotationY);
+					float vectorRotationY = WorldQueries.GetRotationYFromDirection (vectorDirection);
+					float rotationDiff = Mathf.DeltaAngle (transform.eulerAngles.y, vectorRotationY);
 
 					if (rotationDiff < 0f)
 					{
@@ -1426,8 +1426,8 @@ public class FirstPersonMover : Character
 				else
 				{
 					Vector3 vectorDirection = opponent.transform.position - transform.position;
-					float vetcorRotationY = WorldQueries.GetRotationYFromDirection (vectorDirection);
-					float rotationDiff = Mathf.DeltaAngle (transform.eulerAngles.y, vetcorRotationY);
+					float vectorRotationY = WorldQueries.GetRotationYFromDirection (vectorDirection);
+					float rotationDiff = Mathf.DeltaAngle (transform.eulerAngles.y, vectorRotationY);
 
 					if (rotationDiff < 0f)
 					{

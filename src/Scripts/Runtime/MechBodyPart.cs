@@ -268,7 +268,7 @@ public class MechBodyPart : MonoBehaviour
         // handle child body parts that didn't prentend to have a group up above
         for (int i = 0; i < _childConnections.Count; i++)
         {
-            if (!_childConnections[i].HasBeenSevered() && _childConnections[i].AreAllConnenctionPointsDestroyed(currentFrame))
+            if (!_childConnections[i].HasBeenSevered() && _childConnections[i].AreAllConnectionPointsDestroyed(currentFrame))
             {
                 GameObject newParentObject = new GameObject();
                 newParentObject.name = "SeveredBodyPartChildConnections";
@@ -521,13 +521,13 @@ public class MechBodyPart : MonoBehaviour
     {
         if (_childConnections.Count == 0) return false;
 
-        Frame _currentFrame = GetComponent<Volume>().GetCurrentFrame();
+        Frame currentFrame = GetComponent<Volume>().GetCurrentFrame();
 
         for (int i = 0; i < _childConnections.Count; i++)
         {
             for (int j = 0; j < _childConnections[i].ConnectionArrayPositions.Count; j++)
             {
-                Voxel voxel = _currentFrame.Voxels[_childConnections[i].ConnectionArrayPositions[j]];
+                Voxel voxel = currentFrame.Voxels[_childConnections[i].ConnectionArrayPositions[j]];
 
                 if (voxel.Active && voxel.Value != 1)
                 {
@@ -540,7 +540,7 @@ public class MechBodyPart : MonoBehaviour
     }
 
     public bool TryCutVolume(Vector3 lastEdgePosition1, Vector3 lastEdgePosition2, Vector3 newEdgePosition1,
-        Vector3 newEdgePosition2, int attackID, bool KnockbackOnImpact, Character damageOrigin)
+        Vector3 newEdgePosition2, int attackID, bool knockbackOnImpact, Character damageOrigin)
     {
         Frame currentFrame = _volume.GetCurrentFrame();
 
@@ -604,24 +604,24 @@ public class MechBodyPart : MonoBehaviour
             // What is the minimum number of steps to ensure the edges are be at most rayPrecision units apart?
             // we recalculate this as we progress across the volume in 3D space, because the edges might
             // be much larger than the local intersection of the rays (like if there is a crazy convex loop).
-            int numStepsize = Mathf.CeilToInt(overallRayMovement.magnitude / rayPrecision);
+            int numSteps = Mathf.CeilToInt(overallRayMovement.magnitude / rayPrecision);
 
-            for (int j = 0; j <= numStepsize; j++)
+            for (int j = 0; j <= numSteps; j++)
             {
-                float progressAlongIntersections = (float) j / numStepsize;
+                float progressAlongIntersections = (float) j / numSteps;
 
-                Vector3 totalMovement = new Vector3()
+                Vector3 localPoint = new Vector3()
                 {
                     x = edgePoint1.x + (overallRayMovement.x * progressAlongIntersections),
                     y = edgePoint1.y + (overallRayMovement.y * progressAlongIntersections),
                     z = edgePoint1.z + (overallRayMovement.z * progressAlongIntersections)
                 };
 
-                Voxel? voxel = currentFrame.GetVoxelAtLocalPosition(totalMovement);
+                Voxel? voxel = currentFrame.GetVoxelAtLocalPosition(localPoint);
 
                 if (voxel.HasValue && voxel.Value.Active && voxel.Value.Value != 1)
                 {
-                    PicaVoxelPoint voxelPoint = currentFrame.GetVoxelArrayPositionFromLocalPos(totalMovement);
+                    PicaVoxelPoint voxelPoint = currentFrame.GetVoxelArrayPositionFromLocalPos(localPoint);
 
                     if (HasDestroyedVoxel(voxelPoint))
                     {
@@ -636,7 +636,7 @@ public class MechBodyPart : MonoBehaviour
                         State = VoxelState.Active
                     };
 
-                    Vector3 voxelWorldPosition = currentFrame.transform.TransformPoint(totalMovement);
+                    Vector3 voxelWorldPosition = currentFrame.transform.TransformPoint(localPoint);
                     Vector3 directionFromVolumeCenter = (voxelWorldPosition - volumeWorldCenter).normalized;
                     Vector3 outputDirection = directionFromVolumeCenter + impactDirection;
 
@@ -661,7 +661,7 @@ public class MechBodyPart : MonoBehaviour
         {            
             _numTimesCut++;
 
-            DisconnectSegmentsAfterCut(pointsCut, attackID, impactDirection, KnockbackOnImpact, damageOrigin);
+            DisconnectSegmentsAfterCut(pointsCut, attackID, impactDirection, knockbackOnImpact, damageOrigin);
 
             return true;
         }
@@ -678,16 +678,16 @@ public class MechBodyPart : MonoBehaviour
         // step distance between each point
         Vector3 worldOverallRayMovement = newPosition - lastPosition;
 
-        int numStepsize = Mathf.CeilToInt(worldOverallRayMovement.magnitude / rayPrecision);
+        int numSteps = Mathf.CeilToInt(worldOverallRayMovement.magnitude / rayPrecision);
 
         Vector3 impactDirection = worldOverallRayMovement.normalized;
 
         bool didCut = false;
         List<PicaVoxelPoint> pointsCut = new List<PicaVoxelPoint>();
 
-        for (int j = 0; j <= numStepsize; j++)
+        for (int j = 0; j <= numSteps; j++)
         {
-            float progressOnRay = (float) j / numStepsize;
+            float progressOnRay = (float) j / numSteps;
 
             Vector3 newPoint = lastPosition + (worldOverallRayMovement * progressOnRay);
             Vector3 volumeWorldCenter = currentFrame.GetVoxelWorldPosition(currentFrame.XSize/2, currentFrame.YSize/2, currentFrame.ZSize/2);

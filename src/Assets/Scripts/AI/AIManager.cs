@@ -52,11 +52,11 @@ public class AIManager:Singleton<AIManager>
 		_disabledAIControllers.Clear();
 	}
 
-	public void OnAIControllerDestroyed(AIController aIController)
+	public void OnAIControllerDestroyed(AIController controller)
 	{
-		if (_disabledAIControllers.Contains(aIController))
+		if (_disabledAIControllers.Contains(controller))
 		{
-			_disabledAIControllers.Remove(aIController);
+			_disabledAIControllers.Remove(controller);
 		}
 	}
 }

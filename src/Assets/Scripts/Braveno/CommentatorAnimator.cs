@@ -19,9 +19,9 @@ public class CommentatorAnimator : ISpeechAnimator
         Mouth.localEulerAngles = new Vector3(intensity * MouthOpenAngle, 0f, 0f);
     }
 
-    public void SetLookAtPlayerEnabled(bool enabled)
+    public void SetLookAtPlayerEnabled(bool isEnabled)
     {
-        _isLookAtPlayerEnabled = enabled;
+        _isLookAtPlayerEnabled = isEnabled;
     }
 
     private void Update()

@@ -182,8 +182,8 @@ public class GarbageRobot : Character
 
                 transform.position += directionToTarget.normalized * movementAmount;
 
-                float yAxis = WorldQueries.GetRotationYFromDirection(directionToTarget);
-                transform.eulerAngles = new Vector3(0, yAxis, 0);
+                float yRotation = WorldQueries.GetRotationYFromDirection(directionToTarget);
+                transform.eulerAngles = new Vector3(0, yRotation, 0);
             }
             else
             {

@@ -220,7 +220,7 @@ public class SummonWalker : Character
     private VoxelVolumeConstructor getConstructorWithUnclaimedVoxels()
     {
         VoxelVolumeConstructor constructorToUse = null;
-        float maxHeight = float.MaxValue;
+        float lowestHeight = float.MaxValue;
 
         for (int i = 0; i < _constructors.Count; i++)
         {
@@ -228,9 +228,9 @@ public class SummonWalker : Character
             {
                 float constructorMinHeight = _constructors[i].GetUnclaimedSpawnTarget(VoxelsSpawnedPerCube).y;
 
-                if (constructorMinHeight < maxHeight)
+                if (constructorMinHeight < lowestHeight)
                 {
-                    maxHeight = constructorMinHeight;
+                    lowestHeight = constructorMinHeight;
                     constructorToUse = _constructors[i];
                 }
             }

@@ -80,7 +80,7 @@ public class GarbageSorter : MonoBehaviour
 		
 		_currentGarbageToMove.GetComponent<Rigidbody>().isKinematic = true;
 		_currentGarbageToMove.SetParent(SortingArm, true);
-		_currentGarbageToMove.GetComponent<GarbageTarget>().DisableCollodiers();
+		_currentGarbageToMove.GetComponent<GarbageTarget>().DisableColliders();
 		_currentGarbageToMove.GetComponent<GarbageTarget>().State = GarbageState.BeingSorted;
 		MagnetParticleSystem.Play();
 	}

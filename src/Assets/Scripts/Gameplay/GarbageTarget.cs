@@ -98,7 +98,7 @@ public class GarbageTarget : MonoBehaviour
 		}
 	}
 	
-	public void DisableCollodiers()
+	public void DisableColliders()
 	{
 		Collider[] colliders = transform.GetComponentsInChildren<Collider>();
 		

@@ -106,16 +106,16 @@ public class SawBlade : MonoBehaviour
 		}
 	}
 
-	void OnTriggerEnter(Collider collision)
+	void OnTriggerEnter(Collider otherCollider)
 	{
-		if (collision.attachedRigidbody == null)
+		if (otherCollider.attachedRigidbody == null)
 		{
 			return;
 		}
 		
-		Vector3 splatDirection = collision.gameObject.transform.position - transform.position;
+		Vector3 splatDirection = otherCollider.gameObject.transform.position - transform.position;
 		splatDirection.y = splatDirection.normalized.magnitude * 0.3f;
 
-		collision.attachedRigidbody.velocity = splatDirection.normalized * 15;
+		otherCollider.attachedRigidbody.velocity = splatDirection.normalized * 15;
 	}
 }

@@ -81,9 +81,9 @@ public class AudienceSectionAnimated : MonoBehaviour
         return result;
     }
 
-    public void OnAudienceAnimationFinished(Transform cheeringAudienceMember)
+    public void OnAudienceAnimationFinished(Transform animatedAudienceMember)
     {
-        int index = AudienceMembers.IndexOf(cheeringAudienceMember);
+        int index = AudienceMembers.IndexOf(animatedAudienceMember);
         _animatedIndexes.Remove(index);
 
         if (!IsAnyoneAnimated())

@@ -2,11 +2,11 @@ using UnityEngine;
 
 public class AudienceSectionStatic : MonoBehaviour
 {
-    private AudienceSectionAnimated _replacedByAnimatedRow;
+    private AudienceSectionAnimated _replacedByAnimatedSection;
 
     public AudienceSectionAnimated ReplaceByAnimatedVersion()
     {
-        if (_replacedByAnimatedRow == null)
+        if (_replacedByAnimatedSection == null)
         {
             Transform animatedSectionTransform = Singleton<AudienceRoot>.Instance.AudienceAnimatedSectionPool.InstantiateNewObject(false);
 
@@ -16,16 +16,16 @@ public class AudienceSectionStatic : MonoBehaviour
 
             this.gameObject.SetActive(false);
 
-            _replacedByAnimatedRow = animatedSectionTransform.GetComponent<AudienceSectionAnimated>();
-            _replacedByAnimatedRow.SetStaticSectionReplaced(this);
+            _replacedByAnimatedSection = animatedSectionTransform.GetComponent<AudienceSectionAnimated>();
+            _replacedByAnimatedSection.SetStaticSectionReplaced(this);
         }
 
-        return _replacedByAnimatedRow;
+        return _replacedByAnimatedSection;
     }
 
     public void onAnimatedSectionDestroyed()
     {
-        _replacedByAnimatedRow = null;
+        _replacedByAnimatedSection = null;
         this.gameObject.SetActive(true);
     }
 }

@@ -6,25 +6,25 @@ public class FalloutCatcher : MonoBehaviour
 	{
 		if (otherCollider.attachedRigidbody != null)
 		{
-			Character component = otherCollider.attachedRigidbody.GetComponent<Character>();
-			if (component != null && component.IsAlive())
+			Character character = otherCollider.attachedRigidbody.GetComponent<Character>();
+			if (character != null && character.IsAlive())
 			{
 				otherCollider.attachedRigidbody.velocity = Vector3.zero;
-				if (component.IsPlayer)
+				if (character.IsPlayer)
 				{
 					ArenaLiftPosition liftTarget = Singleton<ArenaLiftManager>.Instance.GetLiftTarget();
 					if (liftTarget == ArenaLiftPosition.UpgradeRoom)
 					{
-						component.transform.position = Singleton<GameFlowManager>.Instance.UpgradeRoomSpawnPoint.position;
+						character.transform.position = Singleton<GameFlowManager>.Instance.UpgradeRoomSpawnPoint.position;
 					}
 					else if (liftTarget == ArenaLiftPosition.Arena)
 					{
-						component.transform.position = Singleton<GameFlowManager>.Instance.ArenaPlayerRestorePosition.position;
+						character.transform.position = Singleton<GameFlowManager>.Instance.ArenaPlayerRestorePosition.position;
 					}
 				}
 				else
 				{
-					component.transform.position = component.GetSpawnPosition();
+					character.transform.position = character.GetSpawnPosition();
 				}
 			}
 		}

@@ -229,8 +229,8 @@ public class TwitchCurrencyManager : Singleton<TwitchCurrencyManager>
         List<string> activeUserNames = _activeUsersLastSeen.Keys.ToList();
         for (int i = 0; i < activeUserNames.Count; i++)
         {
-            float lastSeen = Time.realtimeSinceStartup - _activeUsersLastSeen[activeUserNames[i]];
-            if (lastSeen > SecondsBeforeActiveWatcherTimeout)
+            float secondsSinceLastSeen = Time.realtimeSinceStartup - _activeUsersLastSeen[activeUserNames[i]];
+            if (secondsSinceLastSeen > SecondsBeforeActiveWatcherTimeout)
             {
                 _activeUsersLastSeen.Remove(activeUserNames[i]);
             }

@@ -114,9 +114,9 @@ public class TwitchEnemySpawnManager : Singleton<TwitchEnemySpawnManager>
             _usersWhoSpawnedEnemiesThisRound[msg.userName.ToLower()] = true;
 
             // determine enemy's position
-            Vector3 spawnPoint = ReinforcementSpawnArea.bounds.min;
+            Vector3 spawnMin = ReinforcementSpawnArea.bounds.min;
             Vector3 spawnMax = ReinforcementSpawnArea.bounds.max;
-            Vector3 enemyPosition = new Vector3(Random.Range(spawnPoint.x, spawnMax.x), 200, Random.Range(spawnPoint.z, spawnMax.z));
+            Vector3 enemyPosition = new Vector3(Random.Range(spawnMin.x, spawnMax.x), 200, Random.Range(spawnMin.z, spawnMax.z));
             RaycastHit hit;
             if (Physics.Raycast(enemyPosition, -Vector3.up, out hit))
             {

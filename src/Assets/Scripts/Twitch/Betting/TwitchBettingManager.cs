@@ -136,9 +136,9 @@ public class TwitchBettingManager : Singleton<TwitchBettingManager>
         int totalCoinsBet = 0;
         int totalCoinsOnWinner = 0;
 
-        foreach (List<TwitchBet> bet in _killerBets.Values) {
-            for (int i = 0; i < bet.Count; i++) {
-                totalCoinsBet += bet[i].BetAmount;
+        foreach (List<TwitchBet> betsOnKiller in _killerBets.Values) {
+            for (int i = 0; i < betsOnKiller.Count; i++) {
+                totalCoinsBet += betsOnKiller[i].BetAmount;
             }
         }
 

@@ -45,10 +45,10 @@ public class VersionNumberManager : Singleton<VersionNumberManager>
 		
 		if (!string.IsNullOrEmpty(responseText))
 		{
-			string latestResponse = "{\"latest\":\"";
-			if (responseText.Contains(latestResponse))
+			string latestPrefix = "{\"latest\":\"";
+			if (responseText.Contains(latestPrefix))
 			{
-				_remoteVersionString = responseText.Substring(latestResponse.Length, (responseText.Length - latestResponse.Length) - 2);
+				_remoteVersionString = responseText.Substring(latestPrefix.Length, (responseText.Length - latestPrefix.Length) - 2);
 				
 				parseRemoteVersion();
 			}

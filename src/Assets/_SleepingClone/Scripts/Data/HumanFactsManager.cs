@@ -98,8 +98,8 @@ public class HumanFactsManager : Singleton<HumanFactsManager>
         newCollection.LastNames = new List<string>();
         newCollection.Occupations = new List<string>();
 
-        var resourceLevelFile = Resources.Load(SpreadsheetPathUnderAssets) as TextAsset;
-        string fileText = resourceLevelFile.text;
+        var spreadsheetAsset = Resources.Load(SpreadsheetPathUnderAssets) as TextAsset;
+        string fileText = spreadsheetAsset.text;
 
         string[] lines = fileText.Split(Environment.NewLine.ToCharArray());
 
@@ -112,20 +112,20 @@ public class HumanFactsManager : Singleton<HumanFactsManager>
 
             var values = lines[i].Split("\t".ToCharArray());
 
-            string firstName = values[0].Trim();
+            string maleFirstName = values[0].Trim();
 
-            if (!String.IsNullOrEmpty(firstName))
+            if (!String.IsNullOrEmpty(maleFirstName))
             {
-                firstName = firstName.Substring(0, 1).ToUpper() + firstName.Substring(1).ToLower();
-                newCollection.FirstNamesM.Add(firstName);
+                maleFirstName = maleFirstName.Substring(0, 1).ToUpper() + maleFirstName.Substring(1).ToLower();
+                newCollection.FirstNamesM.Add(maleFirstName);
             }
 
-            string firstFNAme = values[1].Trim();
+            string femaleFirstName = values[1].Trim();
 
-            if (!String.IsNullOrEmpty(firstFNAme))
+            if (!String.IsNullOrEmpty(femaleFirstName))
             {
-                firstFNAme = firstFNAme.Substring(0, 1).ToUpper() + firstFNAme.Substring(1).ToLower();
-                newCollection.FirstNamesF.Add(firstFNAme);
+                femaleFirstName = femaleFirstName.Substring(0, 1).ToUpper() + femaleFirstName.Substring(1).ToLower();
+                newCollection.FirstNamesF.Add(femaleFirstName);
             }
 
             string lastName = values[2].Trim();
