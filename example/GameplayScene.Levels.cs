@@ -118,7 +118,7 @@ public static partial class GameplayScene
         return blade;
     }
 
-    // H1: a saw blade that goes back and forth across the arena (SawBlade(Clone), its cutting edge SawBladeCutArea).
+    // A saw blade that goes back and forth across the arena (SawBlade(Clone), its cutting edge SawBladeCutArea).
     private static void buildSawBladeLevel(Transform level)
     {
         var sawBlade = prefab("SawBlade").AddComponent<SawBlade>();
@@ -136,7 +136,7 @@ public static partial class GameplayScene
         spawner.MoveToTransform = node("SawBladeEnd", level, new Vector3(8f, 0.8f, 3f)).transform;
     }
 
-    // H2: a panel that stabs a row of spikes up one after another (FloorSpikePanel, FloorSpike1..4), and a spike plane
+    // A panel that stabs a row of spikes up one after another (FloorSpikePanel, FloorSpike1..4), and a spike plane
     // whose waves stab pooled spikes up over its left half.
     private static void buildFloorSpikeLevel(Transform level)
     {
@@ -169,7 +169,7 @@ public static partial class GameplayScene
         plane.TimeToTraverseArena = 3f;
     }
 
-    // H3: a jump pad (JumpPad(Clone)) that launches whoever lands on it.
+    // A jump pad (JumpPad(Clone)) that launches whoever lands on it.
     private static void buildJumpPadLevel(Transform level)
     {
         var jumpPad = prefab("JumpPad").AddComponent<JumpPad>();
